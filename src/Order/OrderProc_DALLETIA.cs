@@ -4,19 +4,12 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text;
-using ThirdPartyInterface;
-using ThirdPartyInterface.Data;
-using ThirdPartyInterface.MessageFactory;
 using OrderService.Datas;
 using CommonService.Utils.Db;
 using CommonService.PubData;
-using CommonService.Datas;
 using CommonService;
 using PlatformService.Data;
-using GoodsService.Data;
-using PromotionService.Data;
 using CommonService.Utils.Common;
-using PromotionService.Data.Member;
 using CommonService.CrmData;
 
 namespace OrderService.Order

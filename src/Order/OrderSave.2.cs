@@ -1,9 +1,7 @@
 using CommonService;
 using CommonService.PubData;
-using CommonService.PubEnum;
 using CommonService.Utils.Common;
 using CommonService.Utils.Db;
-using CommonService.Utils.Xml;
 using DataProvider;
 using log4net;
 using System;
@@ -12,16 +10,12 @@ using System.Text;
 using System.Web.Script.Serialization;
 using OrderService.Data;
 using System.Linq;
-using CommonService.PubEnum.DataProvider;
 using BaseService.Common;
 using CommonService.PubData.XmlConfig;
-using Common.Models;
-using BaseService.Models;
-using BaseService.Utils;
 
 namespace OrderService.Order
 {
-    public class OrderSave
+    public partial class OrderSave
     {
 
         /// <summary>

@@ -1,7 +1,5 @@
 using BaseService.Common;
 using CommonService;
-using CommonService.Db;
-using CommonService.Logger;
 using CommonService.PubData;
 using CommonService.Utils.Common;
 using CommonService.Utils.Db;
@@ -15,7 +13,7 @@ using System.Text;
 
 namespace OrderService.Order
 {
-    public class OrderSave
+    public partial class OrderSave
     {
         /// <summary>
         /// 检查原始订单
@@ -1046,6 +1044,46 @@ namespace OrderService.Order
                     prePrice = prePrice + temp;
                 }
             }
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static bool GetBaseInfo(string storeId, string arg2, out BaseInfo baseInfo, out MsgInfo msgInfo, string storeCode = "")
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static bool GetSpidAndBarcode(string code, out int spid, out string barcode)
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static bool GetDeptidBySktno(string sktno, out string deptId, out string deptCode, out MsgInfo msgInfo)
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static bool GetSpid(string storeId, string code, out int spid)
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static bool GetSkfs(string storeId, ref List<R_PosOrderPayItemInfo> payList, ref List<R_PosOrderYhkItemInfo> yhkList, ref List<R_PosGoodsItemInfo> goodsList)
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static string GetNextval(string storeId)
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static bool GetMaxJLBH(string sktno, out int jlbh, string storeId)
+        {
+            throw new NotImplementedException("issue 6");
+        }
+        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        public static void ProportionPaymentToGoods(R_PosOrderInfo ticketInfo)
+        {
+            throw new NotImplementedException("issue 6");
         }
     }
 }

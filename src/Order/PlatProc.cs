@@ -3,13 +3,10 @@ using CommonService.PubData;
 using CommonService.Utils.Common;
 using CommonService.Utils.Db;
 using DataProvider;
-using GoodsService.Data;
 using OrderService.Datas;
 using PlatformService.Data;
 using System;
 using System.Collections.Generic;
-using ThirdPartyInterface;
-using ThirdPartyInterface.MessageFactory;
 
 namespace OrderService.Order
 {

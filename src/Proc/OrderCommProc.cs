@@ -11,7 +11,6 @@ using BaseService.Common.DB;
 using BaseService.Common.Logic;
 using OrderService.Data;
 using OrderService.Data.OrderCommReqAndRes;
-using BaseService.Data.OutputData;
 using OrderService.Order;
 using OrderService.Common;
 using CommonService.PubData.CYInterfaceData;
@@ -176,6 +175,12 @@ namespace OrderService.Proc
             // 去掉最后一个,
             String rstStr = itemIds.ToString().Substring(0, itemIds.Length - 1);
             return rstStr;
+        }
+
+        // Placeholder until issue 3 (order checks) writes it.
+        private static string ParseToString(Dictionary<string, string> parameters)
+        {
+            throw new NotImplementedException("issue 3");
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ using OrderService.Data;
 using CommonService.Utils;
 using CommonService;
 using System.Runtime.Serialization.Json;
-using GoodsService.Data;
 using OrderService.SKPDZFP;
 
 namespace OrderService.Proc

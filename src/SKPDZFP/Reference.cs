@@ -187,6 +187,282 @@ namespace OrderService.SKPDZFP {
         }
     }
     
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+    public class BillingDetail {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string price;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string taxrate;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string unit;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+        public string goodsname;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+        public string hsbz;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=5)]
+        public string spbm;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=6)]
+        public string fphxz;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=7)]
+        public int tckt_inx;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=8)]
+        public int sp_id;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=9)]
+        public double xssl;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=10)]
+        public double sl;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=11)]
+        public string num;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=12)]
+        public int inx;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=13)]
+        public string taxfreeamt;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=14)]
+        public string tax;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=15)]
+        public string taxamt;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=16)]
+        public double hsje;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=17)]
+        public double bhsje;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=18)]
+        public double se;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=19)]
+        public string spec;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=20)]
+        public string zsbm;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=21)]
+        public string yhzcbs;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=22)]
+        public string zzstsgl;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=23)]
+        public string lslbs;
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="SKPDZFP.WebService1Soap")]
+    public interface WebService1Soap {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/HelloWorld", ReplyAction="*")]
+        OrderService.SKPDZFP.HelloWorldResponse HelloWorld(OrderService.SKPDZFP.HelloWorldRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/HelloWorld", ReplyAction="*")]
+        System.Threading.Tasks.Task<OrderService.SKPDZFP.HelloWorldResponse> HelloWorldAsync(OrderService.SKPDZFP.HelloWorldRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/CancelPay", ReplyAction="*")]
+        OrderService.SKPDZFP.CancelPayResponse CancelPay(OrderService.SKPDZFP.CancelPayRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/CancelPay", ReplyAction="*")]
+        System.Threading.Tasks.Task<OrderService.SKPDZFP.CancelPayResponse> CancelPayAsync(OrderService.SKPDZFP.CancelPayRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/CancelPay_SKP", ReplyAction="*")]
+        OrderService.SKPDZFP.CancelPay_SKPResponse CancelPay_SKP(OrderService.SKPDZFP.CancelPay_SKPRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/CancelPay_SKP", ReplyAction="*")]
+        System.Threading.Tasks.Task<OrderService.SKPDZFP.CancelPay_SKPResponse> CancelPay_SKPAsync(OrderService.SKPDZFP.CancelPay_SKPRequest request);
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class HelloWorldRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="HelloWorld", Namespace="http://tempuri.org/", Order=0)]
+        public OrderService.SKPDZFP.HelloWorldRequestBody Body;
+        
+        public HelloWorldRequest() {
+        }
+        
+        public HelloWorldRequest(OrderService.SKPDZFP.HelloWorldRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute()]
+    public class HelloWorldRequestBody {
+        
+        public HelloWorldRequestBody() {
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class HelloWorldResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="HelloWorldResponse", Namespace="http://tempuri.org/", Order=0)]
+        public OrderService.SKPDZFP.HelloWorldResponseBody Body;
+        
+        public HelloWorldResponse() {
+        }
+        
+        public HelloWorldResponse(OrderService.SKPDZFP.HelloWorldResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+    public class HelloWorldResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string HelloWorldResult;
+        
+        public HelloWorldResponseBody() {
+        }
+        
+        public HelloWorldResponseBody(string HelloWorldResult) {
+            this.HelloWorldResult = HelloWorldResult;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class CancelPayRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CancelPay", Namespace="http://tempuri.org/", Order=0)]
+        public OrderService.SKPDZFP.CancelPayRequestBody Body;
+        
+        public CancelPayRequest() {
+        }
+        
+        public CancelPayRequest(OrderService.SKPDZFP.CancelPayRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class CancelPayResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CancelPayResponse", Namespace="http://tempuri.org/", Order=0)]
+        public OrderService.SKPDZFP.CancelPayResponseBody Body;
+        
+        public CancelPayResponse() {
+        }
+        
+        public CancelPayResponse(OrderService.SKPDZFP.CancelPayResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+    public class CancelPayResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public int CancelPayResult;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string fpqqlsh;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string message;
+        
+        public CancelPayResponseBody() {
+        }
+        
+        public CancelPayResponseBody(int CancelPayResult, string fpqqlsh, string message) {
+            this.CancelPayResult = CancelPayResult;
+            this.fpqqlsh = fpqqlsh;
+            this.message = message;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class CancelPay_SKPRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CancelPay_SKP", Namespace="http://tempuri.org/", Order=0)]
+        public OrderService.SKPDZFP.CancelPay_SKPRequestBody Body;
+        
+        public CancelPay_SKPRequest() {
+        }
+        
+        public CancelPay_SKPRequest(OrderService.SKPDZFP.CancelPay_SKPRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class CancelPay_SKPResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="CancelPay_SKPResponse", Namespace="http://tempuri.org/", Order=0)]
+        public OrderService.SKPDZFP.CancelPay_SKPResponseBody Body;
+        
+        public CancelPay_SKPResponse() {
+        }
+        
+        public CancelPay_SKPResponse(OrderService.SKPDZFP.CancelPay_SKPResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
+    public class CancelPay_SKPResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public int CancelPay_SKPResult;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string fpqqlsh;
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string message;
+        
+        public CancelPay_SKPResponseBody() {
+        }
+        
+        public CancelPay_SKPResponseBody(int CancelPay_SKPResult, string fpqqlsh, string message) {
+            this.CancelPay_SKPResult = CancelPay_SKPResult;
+            this.fpqqlsh = fpqqlsh;
+            this.message = message;
+        }
+    }
+    
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class WebService1SoapClient : System.ServiceModel.ClientBase<OrderService.SKPDZFP.WebService1Soap>, OrderService.SKPDZFP.WebService1Soap {

@@ -1,0 +1,1 @@
+-- Tables kept by the replacements in stubs/ (the member CRM and CAAMS); filled by their issues.
