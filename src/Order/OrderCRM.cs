@@ -1,6 +1,11 @@
 using System;
+using System.Data;
+using System.Text;
+using CommonService;
 using CommonService.PubData;
+using CommonService.Utils.Db;
 using CrmService.Data;
+using CrmService.Deal;
 using OrderService.Data;
 
 namespace OrderService.Order
@@ -10,28 +15,92 @@ namespace OrderService.Order
     /// </summary>
     public static class OrderCRM
     {
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// 销售上传CRM：会员、门店、款台、小票号及订单金额，返回CRM单据号
+        /// </summary>
         public static bool UpGoodsToCRM_FromThirdParty(R_PosOrderInfo ticketInfo, out ConsumUploadGoodsToCrmOutputParam ret, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 7");
+            msgInfo = null;
+            ret = null;
+            string errInfo;
+            try
+            {
+                if (!CrmDeal.ConsumUploadGoods(ticketInfo.vipid, ticketInfo.storeId, ticketInfo.cashierNo, ticketInfo.flowNo, ticketInfo.totalMoney, out ret, out errInfo))
+                {
+                    msgInfo = ErrorMsg.E2001("CRM销售上传失败！", errInfo);
+                    return false;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("CRM销售上传异常！", ex);
+                msgInfo = ErrorMsg.E1002("CRM销售上传", "", ex);
+                return false;
+            }
+            return true;
         }
 
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// 退货上传CRM：生成负数单据及款台小票的撤销记录，返回CRM单据号
+        /// </summary>
         public static bool UpGoodsToCRMForBack_FromThirdParty(R_PosOrderInfo ticketInfo, out BackUploadGoodsToCrmOutputParam ret, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 7");
+            msgInfo = null;
+            ret = null;
+            string errInfo;
+            try
+            {
+                if (!CrmDeal.BackUploadGoods(ticketInfo.vipid, ticketInfo.storeId, ticketInfo.cashierNo, ticketInfo.flowNo, ticketInfo.totalMoney, out ret, out errInfo))
+                {
+                    msgInfo = ErrorMsg.E2001("CRM退货上传失败！", errInfo);
+                    return false;
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("CRM退货上传异常！", ex);
+                msgInfo = ErrorMsg.E1002("CRM退货上传", "", ex);
+                return false;
+            }
+            return true;
         }
 
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// CRM预结算：NeedBuyCent表示会员积分不足
+        /// </summary>
         public static bool PrepareTransaction_FromThirdParty(R_PosOrderInfo ticketInfo, int serverBillId, int a3, int a4, out JsCrmReturnParamfromJmPrepareCheckOut ret, out string errInfo)
         {
-            throw new NotImplementedException("issue 7");
+            ret = null;
+            errInfo = "";
+            try
+            {
+                return CrmDeal.PrepareCheckOut(serverBillId, out ret, out errInfo);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("CRM预结算异常！", ex);
+                errInfo = ex.Message;
+                return false;
+            }
         }
 
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// CRM正式提交：记入订单号，返回本单积分BillCent
+        /// </summary>
         public static bool ConfirmCommitTransaction(string storeId, string sktno, string orderNo, int serverBillId, int a5, string a6, out JsCrmReturnParamFromCheckOut ret, out string errInfo)
         {
-            throw new NotImplementedException("issue 7");
+            ret = null;
+            errInfo = "";
+            try
+            {
+                return CrmDeal.CheckOut(serverBillId, orderNo, out ret, out errInfo);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("CRM正式提交异常！", ex);
+                errInfo = ex.Message;
+                return false;
+            }
         }
     }
 
@@ -40,10 +109,34 @@ namespace OrderService.Order
     /// </summary>
     public static class OrderDB
     {
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// 本地会员信息：卡号、卡类型及类型名称
+        /// </summary>
         public static bool getHYXX_NORNENO(int vipid, out string vipNo, out int vipType, out string vipTypeName)
         {
-            throw new NotImplementedException("issue 7");
+            vipNo = "";
+            vipType = -1;
+            vipTypeName = "";
+            StringBuilder sbSql = new StringBuilder();
+            try
+            {
+                sbSql.Append(" select A.HYKNO,A.HYKTYPE,B.HYKNAME from HYK_HYXX A left join HYKDEF B on A.HYKTYPE=B.HYKTYPE");
+                sbSql.Append(" where A.HYID=:HYID");
+                DataTable dt = DbHelper.SelectAll(sbSql.ToString(), new { HYID = vipid });
+                if (dt == null || dt.Rows.Count <= 0)
+                {
+                    return false;
+                }
+                vipNo = DbUtils.GetString(dt.Rows[0]["HYKNO"]);
+                vipType = DbUtils.GetInt(dt.Rows[0]["HYKTYPE"]);
+                vipTypeName = DbUtils.GetString(dt.Rows[0]["HYKNAME"]);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("会员" + vipid + "信息查找异常！", ex);
+                return false;
+            }
+            return true;
         }
     }
 
@@ -52,10 +145,20 @@ namespace OrderService.Order
     /// </summary>
     public static class High_CRMLog
     {
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// 小票的CRM单据号记入CRM日志
+        /// </summary>
         public static void SaveCrmLog(long flowNo, int serverBillId, string hiscrmlog)
         {
-            throw new NotImplementedException("issue 7");
+            try
+            {
+                DbHelper.InsertOrUpdateSqlWithTran("insert into HIS_CRMLOG (JLBH,XFJL_ID,LOGSTR,CLSJ) values (:JLBH,:XFJL_ID,:LOGSTR,SYSDATE)",
+                    new { JLBH = flowNo, XFJL_ID = serverBillId, LOGSTR = hiscrmlog });
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("小票" + flowNo + "CRM日志保存异常！", ex);
+            }
         }
     }
 }

@@ -1,6 +1,11 @@
 using System;
+using CommonService.CrmData;
 using CommonService.PubData;
+using CommonService.Utils.Db;
+using CrmService.Data;
+using CrmService.Query;
 using OrderService.Data;
+using OrderService.Order;
 
 namespace OrderService.Proc
 {
@@ -42,10 +47,23 @@ namespace OrderService.Proc
             throw new NotImplementedException("issue 6");
         }
 
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// 105订单记入CRM确认的本次积分，累计积分为会员记账后的积分余额
+        /// </summary>
         public static bool UpdatePosOrder_105(R_PosOrderInfo ticketInfo, double billCent, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 7");
+            QueryMemberInfoReq req = new QueryMemberInfoReq();
+            req.condType = 1;
+            req.condValue = ticketInfo.vipid.ToString();
+            req.sktno = ticketInfo.cashierNo;
+            req.storeCode = ticketInfo.storeCode;
+            VipCard vipCard = new VipCard();
+            msgInfo = null;
+            if (!CrmQuery.GetVipCard(req, ref vipCard, ref msgInfo))
+            {
+                return false;
+            }
+            return OrderProc_DALLETIA.UpdateMember(ticketInfo.orderNo, billCent, DbUtils.GetDouble(vipCard.validCent), 0, out msgInfo, true);
         }
     }
 }
