@@ -40,7 +40,11 @@ namespace OrderService.Data
         }
     }
 
+    /// <summary>条形动态码订单的商品</summary>
     public class Goods
     {
+        public int id;
+        public string code;
+        public string barcode;
     }
 }

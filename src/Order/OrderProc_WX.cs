@@ -130,18 +130,33 @@ namespace OrderService.Order
             try
             {
                 sbSql.Length = 0;
-                // The values are pasted straight into the SQL text rather than bound as
-                // parameters, so string values arrive without quotes.
-                sbSql.AppendLine(" select C.INX,C.XSSL,X.SPTYPE from XSJLC_CART C,SPXX X WHERE  C.DDLY = " + ddly + " and C.GOODGUID = " + goodguid);
-                sbSql.AppendLine(" AND C.HYID = " +smg_hyid + " AND C.FDBH = " + storeId);
+                sbSql.AppendLine(" select C.INX,C.XSSL,X.SPTYPE from XSJLC_CART C,SPXX X WHERE  C.DDLY = :DDLY and C.GOODGUID = :GOODGUID");
+                sbSql.AppendLine(" AND C.HYID = :HYID AND C.FDBH = :FDBH");
                 sbSql.AppendLine(" AND C.SP_ID = X.SP_ID ");
-                
-                // Only the SQL text is built and nothing is executed, so this always returns true
-                // and never changes the cart.
+                DataTable dataTable = DbHelper.SelectAll(sbSql.ToString(), new { DDLY = ddly, GOODGUID = goodguid, HYID = smg_hyid, FDBH = storeId });
+                if (dataTable == null || dataTable.Rows.Count == 0)
+                {
+                    rMsg = "购物车商品不存在！";
+                    return result;
+                }
+
+                // 金额写入行金额，单价由金额与数量算出
+                int je = CommonUtils.StringToMoney(xsje);
+                int lsdj = CommonUtils.RoundMoney(je / DbUtils.GetDouble(dataTable.Rows[0]["XSSL"]));
+                sbSql.Length = 0;
+                sbSql.Append(" update XSJLC_CART set XSJE=:XSJE,LSDJ=:LSDJ");
+                sbSql.Append(" where DDLY=:DDLY AND GOODGUID=:GOODGUID AND HYID=:HYID AND FDBH=:FDBH AND INX=:INX");
+                int i = DbHelper.InsertOrUpdateSqlWithTran(sbSql.ToString(), new { XSJE = CommonUtils.MoneyToDouble(je), LSDJ = CommonUtils.MoneyToDouble(lsdj), DDLY = ddly, GOODGUID = goodguid, HYID = smg_hyid, FDBH = storeId, INX = DbUtils.GetInt(dataTable.Rows[0]["INX"]) });
+                if (i != 1)
+                {
+                    rMsg = "购物车商品价格更新失败！";
+                    return result;
+                }
                 result = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                rMsg = ex.Message;
                 return result;
             }
             return result;
@@ -507,7 +522,7 @@ namespace OrderService.Order
         /// <param name="orderNo"></param>
         /// <param name="msgInfo"></param>
         /// <returns></returns>
-        public static List<Goods> GetTradeCertify(int storeId, string sktno, string orderNo, MsgInfo msgInfo)
+        public static List<Goods> GetTradeCertify(int storeId, string sktno, string orderNo, out MsgInfo msgInfo)
         {
             List<Goods> result = null;
             msgInfo = null;
@@ -524,7 +539,6 @@ namespace OrderService.Order
                 return result;
             }
 
-            // Only the input checks do anything. Every path, valid or not, returns null.
             if (storeId <= 0)
             {
                 msgInfo = ErrorMsg.E1001("分店号", "");
@@ -535,11 +549,25 @@ namespace OrderService.Order
             try
             {
             StringBuilder sbSql = new StringBuilder();
-
-            }
-            catch (Exception)
+            sbSql.Append(" select I.SP_ID,X.SPCODE,X.BARCODE from TXD_TEMP T,ORDER_ITEM I,SPXX X");
+            sbSql.Append(" where T.FDBH=:FDBH AND T.SKTNO=:SKTNO AND T.ORDERNO=:ORDERNO AND I.ORDERNO=T.ORDERNO AND I.SP_ID=X.SP_ID order by I.TCKT_INX,I.INX");
+            DataTable dataTable = DbHelper.SelectAll(sbSql.ToString(), new { FDBH = storeId, SKTNO = sktno, ORDERNO = orderNo });
+            if (dataTable == null || dataTable.Rows.Count == 0)
             {
+                msgInfo = ErrorMsg.E2001("获取条形动态码", "未找到订单商品信息！");
                 return result;
+            }
+            result = new List<Goods>();
+            foreach (DataRow row in dataTable.Rows)
+            {
+                result.Add(new Goods { id = DbUtils.GetInt(row["SP_ID"]), code = DbUtils.GetString(row["SPCODE"]), barcode = DbUtils.GetString(row["BARCODE"]) });
+            }
+            }
+            catch (Exception ex)
+            {
+                CommonService.LogHelper.Error("GetTradeCertify", "获取条形动态码异常", ex);
+                msgInfo = ErrorMsg.E1002("获取条形动态码", "", ex);
+                return null;
             }
 
             return result;
@@ -559,9 +587,20 @@ namespace OrderService.Order
         /// <returns></returns>
         public static bool SaveTXD_TEMP(int storeId, string sktno, string orderNo, string pos_no, string store_id)
         {
-            // This always returns false without touching the database.
             bool result = false;
-
+            StringBuilder sbSql = new StringBuilder();
+            try
+            {
+                sbSql.Append("insert into TXD_TEMP(FDBH,SKTNO,ORDERNO,POS_NO,STORE_ID,CLSJ)");
+                sbSql.Append(" values (:FDBH,:SKTNO,:ORDERNO,:POS_NO,:STORE_ID,SYSDATE)");
+                int i = DbHelper.InsertOrUpdateSqlWithTran(sbSql.ToString(), new { FDBH = storeId, SKTNO = sktno, ORDERNO = orderNo, POS_NO = pos_no, STORE_ID = store_id });
+                result = i == 1;
+            }
+            catch (Exception ex)
+            {
+                CommonService.LogHelper.Error("SaveTXD_TEMP", "条形动态码订单临时表保存异常" + orderNo, ex);
+                return result;
+            }
             return result;
         }
 
@@ -576,9 +615,26 @@ namespace OrderService.Order
         /// <returns></returns>
         public static bool UpdateTXD_TEMP(int storeId, string sktno, string orderNo, string userid, out string msg)
         {
-            // This always returns false with an empty message and does nothing else.
             msg = "";
             bool result = false;
+            StringBuilder sbSql = new StringBuilder();
+            try
+            {
+                sbSql.Append("update TXD_TEMP set USERID=:USERID where FDBH=:FDBH AND SKTNO=:SKTNO AND ORDERNO=:ORDERNO");
+                int i = DbHelper.InsertOrUpdateSqlWithTran(sbSql.ToString(), new { USERID = userid, FDBH = storeId, SKTNO = sktno, ORDERNO = orderNo });
+                if (i == 0)
+                {
+                    msg = "未找到条形动态码订单信息！";
+                    return result;
+                }
+                result = true;
+            }
+            catch (Exception ex)
+            {
+                CommonService.LogHelper.Error("UpdateTXD_TEMP", "条形动态码订单临时表更新异常" + orderNo, ex);
+                msg = ex.Message;
+                return result;
+            }
             return result;
         }
     }
