@@ -147,9 +147,7 @@ namespace OrderService.Proc
                     {
                         R_PosGoodsItemInfo g = new R_PosGoodsItemInfo();
 
-                        g.tickInx_old = DbUtils.GetInt(goodsdt.Rows[j]["INX"]);
-                        // tickInx_old is filled from INX, not TCKT_INX. The QTTHSL and FPJL_CH_SP
-                        // lookups are keyed with this value.
+                        g.tickInx_old = DbUtils.GetInt(goodsdt.Rows[j]["TCKT_INX"]);
                         g.inx_old = DbUtils.GetInt(goodsdt.Rows[j]["INX"]);
                         g.id = DbUtils.GetInt(goodsdt.Rows[j]["SP_ID"]);
                         g.count = DbUtils.GetDouble(goodsdt.Rows[j]["XSSL"]);
