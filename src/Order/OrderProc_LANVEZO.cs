@@ -999,7 +999,7 @@ namespace OrderService.Order
                 //将orderInfo的记账日期获取
                 if (!string.IsNullOrEmpty(strProjectCode) && strProjectCode.Equals(ProjectCode.NORRIMEX.ToString()))
                 {
-                    ticketInfo.jzrq = RCL_DB.GetJZRQByRCL_JLGM();
+                    ticketInfo.jzrq = OrderSave.getJZRQByRCL();
                 }
                 else if (!string.IsNullOrEmpty(strProjectCode) && strProjectCode.Equals(ProjectCode.VELVIDOR.ToString()))
                 {

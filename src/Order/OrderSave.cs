@@ -1045,45 +1045,199 @@ namespace OrderService.Order
                 }
             }
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 取门店的订单回流基础数据（营业员、收款员、VAL1..VAL4）。没有定义时返回true，baseInfo为null
+        /// </summary>
         public static bool GetBaseInfo(string storeId, string arg2, out BaseInfo baseInfo, out MsgInfo msgInfo, string storeCode = "")
         {
-            throw new NotImplementedException("issue 6");
+            baseInfo = null;
+            msgInfo = null;
+            StringBuilder strBuilder = new StringBuilder();
+            object parameters = new object();
+            try
+            {
+                strBuilder.Append("SELECT SALERID,CASHERID,VAL1,VAL2,VAL3,VAL4 FROM DDHL_BASEINFO WHERE FDBH = :FDBH");
+                parameters = new { FDBH = storeId };
+                DataTable dt = DbHelper.SelectAll(strBuilder.ToString(), parameters, storeCode);
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    baseInfo = new BaseInfo();
+                    baseInfo.salerId = DbUtils.GetString(dt.Rows[0]["SALERID"]);
+                    baseInfo.casherId = DbUtils.GetString(dt.Rows[0]["CASHERID"]);
+                    baseInfo.VAL1 = DbUtils.GetString(dt.Rows[0]["VAL1"]);
+                    baseInfo.VAL2 = DbUtils.GetString(dt.Rows[0]["VAL2"]);
+                    baseInfo.VAL3 = DbUtils.GetString(dt.Rows[0]["VAL3"]);
+                    baseInfo.VAL4 = DbUtils.GetString(dt.Rows[0]["VAL4"]);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("GetBaseInfo异常！", ex);
+                msgInfo = ErrorMsg.E1002("获取订单回流基础数据", "", ex);
+                return false;
+            }
+            return true;
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 根据商品编码取商品ID和条码
+        /// </summary>
         public static bool GetSpidAndBarcode(string code, out int spid, out string barcode)
         {
-            throw new NotImplementedException("issue 6");
+            spid = 0;
+            barcode = "";
+            try
+            {
+                DataTable dt = DbHelper.SelectAll("SELECT SP_ID,BARCODE FROM SPXX WHERE SPCODE = :SPCODE", new { SPCODE = code });
+                if (dt == null || dt.Rows.Count <= 0)
+                {
+                    return false;
+                }
+                spid = DbUtils.GetInt(dt.Rows[0]["SP_ID"]);
+                barcode = DbUtils.GetString(dt.Rows[0]["BARCODE"]);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("GetSpidAndBarcode异常！", ex);
+                return false;
+            }
+            return true;
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 取款台所在部门（SKT + BM）
+        /// </summary>
         public static bool GetDeptidBySktno(string sktno, out string deptId, out string deptCode, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 6");
+            deptId = "";
+            deptCode = "";
+            msgInfo = null;
+            try
+            {
+                DataTable dt = DbHelper.SelectAll("SELECT B.DEPTID,B.BMDM FROM SKT S,BM B WHERE S.DEPTID = B.DEPTID AND S.SKTNO = :SKTNO", new { SKTNO = sktno });
+                if (dt == null || dt.Rows.Count <= 0)
+                {
+                    msgInfo = ErrorMsg.E2001("款台[" + sktno + "]未定义部门！");
+                    return false;
+                }
+                deptId = DbUtils.GetString(dt.Rows[0]["DEPTID"]);
+                deptCode = DbUtils.GetString(dt.Rows[0]["BMDM"]);
+            }
+            catch (Exception ex)
+            {
+                msgInfo = ErrorMsg.E1002("GetDeptidBySktno", "", ex);
+                return false;
+            }
+            return true;
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 根据商品编码取本门店（GTSP + BM）的商品ID
+        /// </summary>
         public static bool GetSpid(string storeId, string code, out int spid)
         {
-            throw new NotImplementedException("issue 6");
+            spid = 0;
+            try
+            {
+                DataTable dt = DbHelper.SelectAll("SELECT S.SP_ID FROM SPXX S,GTSP G,BM M WHERE S.SP_ID = G.SP_ID AND G.DEPTID = M.DEPTID AND M.FDBH = :FDBH AND S.SPCODE = :SPCODE",
+                    new { FDBH = storeId, SPCODE = code }, storeId);
+                if (dt == null || dt.Rows.Count <= 0)
+                {
+                    return false;
+                }
+                spid = DbUtils.GetInt(dt.Rows[0]["SP_ID"]);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("GetSpid异常！", ex);
+                return false;
+            }
+            return true;
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 按SKFS填写每个收款的类型和名称；收款方式不存在时返回false
+        /// </summary>
         public static bool GetSkfs(string storeId, ref List<R_PosOrderPayItemInfo> payList, ref List<R_PosOrderYhkItemInfo> yhkList, ref List<R_PosGoodsItemInfo> goodsList)
         {
-            throw new NotImplementedException("issue 6");
+            try
+            {
+                foreach (R_PosOrderPayItemInfo payInfo in payList)
+                {
+                    DataTable dt = DbHelper.SelectAll("SELECT NAME,TYPE FROM SKFS WHERE CODE = :CODE", new { CODE = payInfo.id }, storeId);
+                    if (dt == null || dt.Rows.Count <= 0)
+                    {
+                        LogHelper.Info("", "GetSkfs", "收款方式不存在:" + payInfo.id, "");
+                        return false;
+                    }
+                    payInfo.type = DbUtils.GetString(dt.Rows[0]["TYPE"]);
+                    payInfo.name = DbUtils.GetString(dt.Rows[0]["NAME"]);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("GetSkfs异常！", ex);
+                return false;
+            }
+            return true;
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 门店H_ORDER_SEQ的下一个值；门店没有此序列时返回""
+        /// </summary>
         public static string GetNextval(string storeId)
         {
-            throw new NotImplementedException("issue 6");
+            try
+            {
+                DataTable dt = DbHelper.SelectAll("SELECT H_ORDER_SEQ.NEXTVAL AS NEXTVAL FROM DUAL", new object(), storeId);
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    return DbUtils.GetString(dt.Rows[0]["NEXTVAL"]);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Info("", "GetNextval", ex.Message ?? "", "");
+            }
+            return "";
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 款台的下一个记录编号（同GetJLBH），int
+        /// </summary>
         public static bool GetMaxJLBH(string sktno, out int jlbh, string storeId)
         {
-            throw new NotImplementedException("issue 6");
+            int intStoreId;
+            int.TryParse(storeId, out intStoreId);
+            long maxJlbh = GetJLBH(sktno, intStoreId);
+            jlbh = maxJlbh > 0 && maxJlbh <= int.MaxValue ? (int)maxJlbh : 0;
+            return jlbh > 0;
         }
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 把每个收款按商品金额分摊到商品上（goodsPamentDataList），最后一个商品取余数
+        /// </summary>
         public static void ProportionPaymentToGoods(R_PosOrderInfo ticketInfo)
         {
-            throw new NotImplementedException("issue 6");
+            if (ticketInfo.payList == null || ticketInfo.payList.Count <= 0 || ticketInfo.goodsList == null || ticketInfo.goodsList.Count <= 0)
+            {
+                return;
+            }
+            int goodsTotal = 0;
+            foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
+            {
+                goodsTotal = goodsTotal + goods.amount;
+                goods.goodsPamentDataList = new List<R_PosGoodsPamentData>();
+            }
+            foreach (R_PosOrderPayItemInfo payInfo in ticketInfo.payList)
+            {
+                int payId;
+                int.TryParse(payInfo.id, out payId);
+                int prePrice = 0;
+                for (int i = 0; i <= ticketInfo.goodsList.Count - 1; i++)
+                {
+                    int temp = payInfo.money - prePrice;
+                    if (i < ticketInfo.goodsList.Count - 1)
+                    {
+                        temp = goodsTotal == 0 ? 0 : CommonUtils.RoundMoney(ticketInfo.goodsList[i].amount * (double)payInfo.money / goodsTotal);
+                    }
+                    prePrice = prePrice + temp;
+                    ticketInfo.goodsList[i].goodsPamentDataList.Add(new R_PosGoodsPamentData { id = payId, skje = temp });
+                }
+            }
         }
     }
 }

@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
+using CommonService;
 using CommonService.PubData;
+using CommonService.Utils.Common;
+using CommonService.Utils.Db;
+using DataProvider;
 using OrderService.Data;
+using OrderService.Order;
 
 namespace OrderService.Proc
 {
@@ -12,34 +19,265 @@ namespace OrderService.Proc
             throw new NotImplementedException("issue 5");
         }
 
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 保存105订单：POS_ORDER、ORDER_ITEM、收款、商品收款分摊、营业员、会员、用券及定金单
+        /// </summary>
         public static bool SavePosOrder_105(R_PosOrderInfo ticketInfo, out MsgInfo msgInfo, int serverBillId)
         {
-            throw new NotImplementedException("issue 6");
+            return SaveWithTran(ticketInfo, "SavePosOrder_105", delegate (IDataProvider _dataProvider)
+            {
+                StringBuilder sbSql = new StringBuilder();
+                sbSql.Append("INSERT INTO POS_ORDER(ORDERNO,SKTNO,JLBH,JZRQ,STATUS,DDGN,XSJE,FDBH,JYSJ,SKY,DDLY,HYID,XFJL_ID,YSRQ,SKTNO_OLD,JLBH_OLD,ORDERNO_OLD)");
+                sbSql.Append(" VALUES(:ORDERNO,:SKTNO,:JLBH,:JZRQ,1,:DDGN,:XSJE,:FDBH,:JYSJ,:SKY,:DDLY,:HYID,:XFJL_ID,:YSRQ,:SKTNO_OLD,:JLBH_OLD,:ORDERNO_OLD)");
+                InsertRow(_dataProvider, sbSql.ToString(), new
+                {
+                    ORDERNO = ticketInfo.orderNo,
+                    SKTNO = ticketInfo.cashierNo,
+                    JLBH = ticketInfo.flowNo,
+                    JZRQ = ticketInfo.jzrq,
+                    DDGN = ticketInfo.orderFunction,
+                    XSJE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
+                    FDBH = ticketInfo.storeId,
+                    JYSJ = ticketInfo.saleTime,
+                    SKY = ticketInfo.personID,
+                    DDLY = ticketInfo.ddly,
+                    HYID = ticketInfo.vipid,
+                    XFJL_ID = serverBillId,
+                    YSRQ = ticketInfo.ysrq,
+                    SKTNO_OLD = ticketInfo.cashierNoOld,
+                    JLBH_OLD = ticketInfo.flowNoOld,
+                    ORDERNO_OLD = ticketInfo.oldOrderNo
+                });
+                foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
+                {
+                    InsertRow(_dataProvider, "INSERT INTO ORDER_ITEM(ORDERNO,TCKT_INX,INX,INX_OLD,SP_ID,DEPTID,BMDM,XSSL,LSDJ,XSJE,ZKJE,YHJE) VALUES(:ORDERNO,:TCKT_INX,:INX,:INX_OLD,:SP_ID,:DEPTID,:BMDM,:XSSL,:LSDJ,:XSJE,:ZKJE,:YHJE)",
+                        new
+                        {
+                            ORDERNO = ticketInfo.orderNo,
+                            TCKT_INX = GetTcktInx(ticketInfo),
+                            INX = goods.inx,
+                            INX_OLD = goods.inx_old,
+                            SP_ID = goods.id,
+                            DEPTID = goods.deptId,
+                            BMDM = goods.deptCode,
+                            XSSL = goods.count,
+                            LSDJ = CommonUtils.MoneyToDouble(goods.price),
+                            XSJE = CommonUtils.MoneyToDouble(goods.amount),
+                            ZKJE = CommonUtils.MoneyToDouble(goods.discount),
+                            YHJE = CommonUtils.MoneyToDouble(goods.preferentialAmount)
+                        });
+                    if (goods.goodsPamentDataList != null)
+                    {
+                        foreach (R_PosGoodsPamentData goodsPay in goods.goodsPamentDataList)
+                        {
+                            InsertRow(_dataProvider, "INSERT INTO ORDER_ITEM_PAY(ORDERNO,INX,SKFS,SKJE) VALUES(:ORDERNO,:INX,:SKFS,:SKJE)",
+                                new { ORDERNO = ticketInfo.orderNo, INX = goods.inx, SKFS = goodsPay.id.ToString(), SKJE = CommonUtils.MoneyToDouble(goodsPay.skje) });
+                        }
+                    }
+                }
+                for (int i = 0; ticketInfo.payList != null && i < ticketInfo.payList.Count; i++)
+                {
+                    R_PosOrderPayItemInfo payInfo = ticketInfo.payList[i];
+                    InsertRow(_dataProvider, "INSERT INTO ORDER_PAY(ORDERNO,INX,SKFS,LX,SKJE,YYJE) VALUES(:ORDERNO,:INX,:SKFS,:LX,:SKJE,:YYJE)",
+                        new { ORDERNO = ticketInfo.orderNo, INX = i, SKFS = payInfo.id, LX = payInfo.type, SKJE = CommonUtils.MoneyToDouble(payInfo.money), YYJE = CommonUtils.MoneyToDouble(payInfo.extraMoney) });
+                }
+                if (ticketInfo.salerInfoList != null)
+                {
+                    foreach (R_PosOrderSalerItemInfo saler in ticketInfo.salerInfoList)
+                    {
+                        InsertRow(_dataProvider, "INSERT INTO ORDER_YYY(ORDERNO,TCKT_INX,YYYID,YYYDM,DEPTID) VALUES(:ORDERNO,:TCKT_INX,:YYYID,:YYYDM,:DEPTID)",
+                            new { ORDERNO = ticketInfo.orderNo, TCKT_INX = saler.tickInx, YYYID = saler.personId, YYYDM = saler.personCode, DEPTID = saler.personDeptId });
+                    }
+                }
+                if (ticketInfo.vipid > 0)
+                {
+                    int vipType;
+                    int.TryParse(ticketInfo.vipType, out vipType);
+                    InsertRow(_dataProvider, "INSERT INTO ORDER_MEM(ORDERNO,HYID,HYKTYPE,HYKNO) VALUES(:ORDERNO,:HYID,:HYKTYPE,:HYKNO)",
+                        new { ORDERNO = ticketInfo.orderNo, HYID = ticketInfo.vipid, HYKTYPE = vipType, HYKNO = ticketInfo.vipNo });
+                }
+                if (ticketInfo.couponList != null && ticketInfo.couponList.Count > 0 && !OrderProc_LANVEZO.SaveORDER_PAY_Coupon(_dataProvider, ticketInfo))
+                {
+                    throw new Exception("保存用券信息失败！");
+                }
+                string msg = "";
+                if (ticketInfo.djdList != null && ticketInfo.djdList.Count > 0
+                    && !(OrderSave.UpdatePos_orderStatus_105(_dataProvider, ticketInfo, out msg)
+                        && OrderSave.SaveORDER_DJD_CLJL(_dataProvider, ticketInfo, out msg)
+                        && OrderSave.UpdatePos_orderDJDStatus_105(_dataProvider, ticketInfo, out msg)))
+                {
+                    throw new Exception(msg);
+                }
+            }, out msgInfo);
         }
 
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 保存8.1接口的销售
+        /// </summary>
         public static bool SavePosOrder_801(R_PosOrderInfo ticketInfo, out MsgInfo msgInfo, int serverBillId)
         {
-            throw new NotImplementedException("issue 6");
+            return SaveXSJL(ticketInfo, serverBillId, "SavePosOrder_801", out msgInfo);
         }
 
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 保存705接口的销售
+        /// </summary>
         public static bool SavePosOrder_705(R_PosOrderInfo ticketInfo, out MsgInfo msgInfo, int serverBillId)
         {
-            throw new NotImplementedException("issue 6");
+            return SaveXSJL(ticketInfo, serverBillId, "SavePosOrder_705", out msgInfo);
         }
 
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 保存805客套单（没有CRM单据）
+        /// </summary>
         public static bool SavePosOrder_805(R_PosOrderInfo ticketInfo, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 6");
+            return SaveXSJL(ticketInfo, 0, "SavePosOrder_805", out msgInfo);
         }
 
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>
+        /// 保存使客单（orderFunction 8）：XSJLC_MOBILE及ORDERTOXSJL
+        /// </summary>
         public static bool SaveXSJLC_MOBILE(R_PosOrderInfo ticketInfo, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 6");
+            return SaveWithTran(ticketInfo, "SaveXSJLC_MOBILE", delegate (IDataProvider _dataProvider)
+            {
+                foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
+                {
+                    InsertRow(_dataProvider, "INSERT INTO XSJLC_MOBILE(SKTNO,JLBH,INX,SP_ID,DEPTID,XSSL,LSDJ,XSJE,ZKJE,FDBH,JYSJ) VALUES(:SKTNO,:JLBH,:INX,:SP_ID,:DEPTID,:XSSL,:LSDJ,:XSJE,:ZKJE,:FDBH,:JYSJ)",
+                        new
+                        {
+                            SKTNO = ticketInfo.cashierNo,
+                            JLBH = ticketInfo.flowNo,
+                            INX = goods.inx,
+                            SP_ID = goods.id,
+                            DEPTID = goods.deptId,
+                            XSSL = goods.count,
+                            LSDJ = CommonUtils.MoneyToDouble(goods.price),
+                            XSJE = CommonUtils.MoneyToDouble(goods.amount),
+                            ZKJE = CommonUtils.MoneyToDouble(goods.discount),
+                            FDBH = ticketInfo.storeId,
+                            JYSJ = ticketInfo.saleTime
+                        });
+                }
+                SaveOrderToXsjl(_dataProvider, ticketInfo);
+            }, out msgInfo);
+        }
+
+        /// <summary>
+        /// 销售记录：XSJL、XSJLT（营业员小票）、XSJLC（商品）、XSJLM（收款）及ORDERTOXSJL
+        /// </summary>
+        private static bool SaveXSJL(R_PosOrderInfo ticketInfo, int serverBillId, string saveName, out MsgInfo msgInfo)
+        {
+            return SaveWithTran(ticketInfo, saveName, delegate (IDataProvider _dataProvider)
+            {
+                StringBuilder sbSql = new StringBuilder();
+                sbSql.Append("INSERT INTO XSJL(SKTNO,JLBH,JZRQ,XSJE,DZFPDJ_BJ,SKY,FDBH,JYSJ,DDLY,HYID,XFJL_ID,SKTNO_OLD,JLBH_OLD)");
+                sbSql.Append(" VALUES(:SKTNO,:JLBH,:JZRQ,:XSJE,0,:SKY,:FDBH,:JYSJ,:DDLY,:HYID,:XFJL_ID,:SKTNO_OLD,:JLBH_OLD)");
+                InsertRow(_dataProvider, sbSql.ToString(), new
+                {
+                    SKTNO = ticketInfo.cashierNo,
+                    JLBH = ticketInfo.flowNo,
+                    JZRQ = ticketInfo.jzrq,
+                    XSJE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
+                    SKY = ticketInfo.personID,
+                    FDBH = ticketInfo.storeId,
+                    JYSJ = ticketInfo.saleTime,
+                    DDLY = ticketInfo.ddly,
+                    HYID = ticketInfo.vipid,
+                    XFJL_ID = serverBillId,
+                    SKTNO_OLD = ticketInfo.cashierNoOld,
+                    JLBH_OLD = ticketInfo.flowNoOld
+                });
+                List<R_PosOrderSalerItemInfo> salers = ticketInfo.salerInfoList;
+                if (salers == null || salers.Count <= 0)
+                {
+                    // 没有营业员时也写一张小票，商品行才有所属的小票
+                    salers = new List<R_PosOrderSalerItemInfo> { new R_PosOrderSalerItemInfo() };
+                }
+                foreach (R_PosOrderSalerItemInfo saler in salers)
+                {
+                    InsertRow(_dataProvider, "INSERT INTO XSJLT(SKTNO,JLBH,TCKT_INX,YYYID,YYYDM,DEPTID) VALUES(:SKTNO,:JLBH,:TCKT_INX,:YYYID,:YYYDM,:DEPTID)",
+                        new { SKTNO = ticketInfo.cashierNo, JLBH = ticketInfo.flowNo, TCKT_INX = saler.tickInx, YYYID = saler.personId, YYYDM = saler.personCode, DEPTID = saler.personDeptId });
+                }
+                foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
+                {
+                    InsertRow(_dataProvider, "INSERT INTO XSJLC(SKTNO,JLBH,TCKT_INX,INX,INX_OLD,SP_ID,DEPTID,BMDM,XSSL,LSDJ,XSJE,YHJE,ZKJE) VALUES(:SKTNO,:JLBH,:TCKT_INX,:INX,:INX_OLD,:SP_ID,:DEPTID,:BMDM,:XSSL,:LSDJ,:XSJE,:YHJE,:ZKJE)",
+                        new
+                        {
+                            SKTNO = ticketInfo.cashierNo,
+                            JLBH = ticketInfo.flowNo,
+                            TCKT_INX = GetTcktInx(ticketInfo),
+                            INX = goods.inx,
+                            INX_OLD = goods.inx_old,
+                            SP_ID = goods.id,
+                            DEPTID = goods.deptId,
+                            BMDM = goods.deptCode,
+                            XSSL = goods.count,
+                            LSDJ = CommonUtils.MoneyToDouble(goods.price),
+                            XSJE = CommonUtils.MoneyToDouble(goods.amount),
+                            YHJE = CommonUtils.MoneyToDouble(goods.preferentialAmount),
+                            ZKJE = CommonUtils.MoneyToDouble(goods.discount)
+                        });
+                }
+                for (int i = 0; ticketInfo.payList != null && i < ticketInfo.payList.Count; i++)
+                {
+                    InsertRow(_dataProvider, "INSERT INTO XSJLM(SKTNO,JLBH,SKFS,SKJE,YYJE) VALUES(:SKTNO,:JLBH,:SKFS,:SKJE,:YYJE)",
+                        new { SKTNO = ticketInfo.cashierNo, JLBH = ticketInfo.flowNo, SKFS = ticketInfo.payList[i].id, SKJE = CommonUtils.MoneyToDouble(ticketInfo.payList[i].money), YYJE = CommonUtils.MoneyToDouble(ticketInfo.payList[i].extraMoney) });
+                }
+                SaveOrderToXsjl(_dataProvider, ticketInfo);
+            }, out msgInfo);
+        }
+
+        /// <summary>
+        /// 订单号与销售记录的对应
+        /// </summary>
+        private static void SaveOrderToXsjl(IDataProvider _dataProvider, R_PosOrderInfo ticketInfo)
+        {
+            InsertRow(_dataProvider, "INSERT INTO ORDERTOXSJL(ORDERNO,SKTNO,JLBH) VALUES(:ORDERNO,:SKTNO,:JLBH)",
+                new { ORDERNO = ticketInfo.orderNo, SKTNO = ticketInfo.cashierNo, JLBH = ticketInfo.flowNo });
+        }
+
+        /// <summary>
+        /// 商品行所属的小票序号：第一个营业员的小票，没有营业员时为0
+        /// </summary>
+        private static int GetTcktInx(R_PosOrderInfo ticketInfo)
+        {
+            return ticketInfo.salerInfoList != null && ticketInfo.salerInfoList.Count > 0 ? ticketInfo.salerInfoList[0].tickInx : 0;
+        }
+
+        /// <summary>
+        /// 写入一行；影响行数不是1时抛出异常，整个保存回滚
+        /// </summary>
+        private static void InsertRow(IDataProvider _dataProvider, string strSql, object parameters)
+        {
+            if (DbHelper.InsertOrUpdateSql(_dataProvider, strSql, parameters) != 1)
+            {
+                throw new Exception("保存失败：" + strSql);
+            }
+        }
+
+        /// <summary>
+        /// 在门店的一个事务里执行save，任何失败都回滚并返回消息
+        /// </summary>
+        private static bool SaveWithTran(R_PosOrderInfo ticketInfo, string saveName, Action<IDataProvider> save, out MsgInfo msgInfo)
+        {
+            msgInfo = null;
+            IDataProvider _dataProvider = DbHelper.PosProvider(ticketInfo.storeId);
+            try
+            {
+                DbHelper.BeginTransaction(_dataProvider);
+                save(_dataProvider);
+                DbHelper.CommitTransaction(_dataProvider);
+            }
+            catch (Exception ex)
+            {
+                DbHelper.RollBackTransaction(_dataProvider);
+                LogHelper.Error(saveName + "保存订单异常！", ex);
+                msgInfo = ErrorMsg.E1002(saveName, "保存订单失败！", ex);
+                return false;
+            }
+            return true;
         }
 
         // Placeholder until issue 7 (the member CRM) writes it.

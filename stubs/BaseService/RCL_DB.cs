@@ -1,26 +1,43 @@
-// Replaces the maker's day-close helper (BaseService.Common.DB.RCL_DB).
+// Replaces the maker's day-close helper (BaseService.Common.DB.RCL_DB): the accounting date of a
+// till from its day-close records (POSRCL).
 using System;
+using System.Data;
+using CommonService;
+using CommonService.Utils.Db;
 
 namespace BaseService.Common.DB
 {
     public static class RCL_DB
     {
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
-        public static DateTime GetJZRQByRCL_JLGM()
-        {
-            throw new NotImplementedException("issue 6");
-        }
-
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>The day after the till's last day-close, never before today.</summary>
         public static DateTime GetJZRQByPOSRCL(string sktno, string storeId)
         {
-            throw new NotImplementedException("issue 6");
+            DateTime jzrq = DateTime.Now.Date;
+            try
+            {
+                DataTable dt = DbHelper.SelectAll("SELECT MAX(RQ) RQ FROM POSRCL WHERE SKTNO = :SKTNO", new { SKTNO = sktno }, storeId);
+                if (dt != null && dt.Rows.Count > 0 && DbUtils.GetDate(dt.Rows[0]["RQ"]).AddDays(1) > jzrq)
+                {
+                    jzrq = DbUtils.GetDate(dt.Rows[0]["RQ"]).AddDays(1);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Error("GetJZRQByPOSRCL异常！", ex);
+            }
+            return jzrq;
         }
 
-        // Placeholder until issue 6 (saving third-party POS orders) writes it.
+        /// <summary>As above, and never before the day of the sale.</summary>
         public static DateTime GetJZRQByPOSRCL(string sktno, string saleTime, string storeId)
         {
-            throw new NotImplementedException("issue 6");
+            DateTime jzrq = GetJZRQByPOSRCL(sktno, storeId);
+            DateTime saleDay;
+            if (DateTime.TryParse(saleTime, out saleDay) && saleDay.Date > jzrq)
+            {
+                jzrq = saleDay.Date;
+            }
+            return jzrq;
         }
 
         // Placeholder until issue 3 points its caller at OrderSave.getJZRQByRCL().
