@@ -29,43 +29,11 @@ namespace OrderService.Proc
                 StringBuilder sbSql = new StringBuilder();
                 sbSql.Append("INSERT INTO POS_ORDER(ORDERNO,SKTNO,JLBH,JZRQ,STATUS,DDGN,XSJE,FDBH,JYSJ,SKY,DDLY,HYID,XFJL_ID,YSRQ,SKTNO_OLD,JLBH_OLD,ORDERNO_OLD)");
                 sbSql.Append(" VALUES(:ORDERNO,:SKTNO,:JLBH,:JZRQ,1,:DDGN,:XSJE,:FDBH,:JYSJ,:SKY,:DDLY,:HYID,:XFJL_ID,:YSRQ,:SKTNO_OLD,:JLBH_OLD,:ORDERNO_OLD)");
-                InsertRow(_dataProvider, sbSql.ToString(), new
-                {
-                    ORDERNO = ticketInfo.orderNo,
-                    SKTNO = ticketInfo.cashierNo,
-                    JLBH = ticketInfo.flowNo,
-                    JZRQ = ticketInfo.jzrq,
-                    DDGN = ticketInfo.orderFunction,
-                    XSJE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
-                    FDBH = ticketInfo.storeId,
-                    JYSJ = ticketInfo.saleTime,
-                    SKY = ticketInfo.personID,
-                    DDLY = ticketInfo.ddly,
-                    HYID = ticketInfo.vipid,
-                    XFJL_ID = serverBillId,
-                    YSRQ = ticketInfo.ysrq,
-                    SKTNO_OLD = ticketInfo.cashierNoOld,
-                    JLBH_OLD = ticketInfo.flowNoOld,
-                    ORDERNO_OLD = ticketInfo.oldOrderNo
-                });
+                InsertRow(_dataProvider, sbSql.ToString(), OrderRow(ticketInfo, serverBillId));
                 foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
                 {
                     InsertRow(_dataProvider, "INSERT INTO ORDER_ITEM(ORDERNO,TCKT_INX,INX,INX_OLD,SP_ID,DEPTID,BMDM,XSSL,LSDJ,XSJE,ZKJE,YHJE) VALUES(:ORDERNO,:TCKT_INX,:INX,:INX_OLD,:SP_ID,:DEPTID,:BMDM,:XSSL,:LSDJ,:XSJE,:ZKJE,:YHJE)",
-                        new
-                        {
-                            ORDERNO = ticketInfo.orderNo,
-                            TCKT_INX = GetTcktInx(ticketInfo),
-                            INX = goods.inx,
-                            INX_OLD = goods.inx_old,
-                            SP_ID = goods.id,
-                            DEPTID = goods.deptId,
-                            BMDM = goods.deptCode,
-                            XSSL = goods.count,
-                            LSDJ = CommonUtils.MoneyToDouble(goods.price),
-                            XSJE = CommonUtils.MoneyToDouble(goods.amount),
-                            ZKJE = CommonUtils.MoneyToDouble(goods.discount),
-                            YHJE = CommonUtils.MoneyToDouble(goods.preferentialAmount)
-                        });
+                        GoodsRow(ticketInfo, goods));
                     if (goods.goodsPamentDataList != null)
                     {
                         foreach (R_PosGoodsPamentData goodsPay in goods.goodsPamentDataList)
@@ -77,16 +45,13 @@ namespace OrderService.Proc
                 }
                 for (int i = 0; ticketInfo.payList != null && i < ticketInfo.payList.Count; i++)
                 {
-                    R_PosOrderPayItemInfo payInfo = ticketInfo.payList[i];
-                    InsertRow(_dataProvider, "INSERT INTO ORDER_PAY(ORDERNO,INX,SKFS,LX,SKJE,YYJE) VALUES(:ORDERNO,:INX,:SKFS,:LX,:SKJE,:YYJE)",
-                        new { ORDERNO = ticketInfo.orderNo, INX = i, SKFS = payInfo.id, LX = payInfo.type, SKJE = CommonUtils.MoneyToDouble(payInfo.money), YYJE = CommonUtils.MoneyToDouble(payInfo.extraMoney) });
+                    InsertRow(_dataProvider, "INSERT INTO ORDER_PAY(ORDERNO,INX,SKFS,LX,SKJE,YYJE) VALUES(:ORDERNO,:INX,:SKFS,:LX,:SKJE,:YYJE)", PayRow(ticketInfo, i));
                 }
                 if (ticketInfo.salerInfoList != null)
                 {
                     foreach (R_PosOrderSalerItemInfo saler in ticketInfo.salerInfoList)
                     {
-                        InsertRow(_dataProvider, "INSERT INTO ORDER_YYY(ORDERNO,TCKT_INX,YYYID,YYYDM,DEPTID) VALUES(:ORDERNO,:TCKT_INX,:YYYID,:YYYDM,:DEPTID)",
-                            new { ORDERNO = ticketInfo.orderNo, TCKT_INX = saler.tickInx, YYYID = saler.personId, YYYDM = saler.personCode, DEPTID = saler.personDeptId });
+                        InsertRow(_dataProvider, "INSERT INTO ORDER_YYY(ORDERNO,TCKT_INX,YYYID,YYYDM,DEPTID) VALUES(:ORDERNO,:TCKT_INX,:YYYID,:YYYDM,:DEPTID)", SalerRow(ticketInfo, saler));
                     }
                 }
                 if (ticketInfo.vipid > 0)
@@ -145,20 +110,7 @@ namespace OrderService.Proc
                 foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
                 {
                     InsertRow(_dataProvider, "INSERT INTO XSJLC_MOBILE(SKTNO,JLBH,INX,SP_ID,DEPTID,XSSL,LSDJ,XSJE,ZKJE,FDBH,JYSJ) VALUES(:SKTNO,:JLBH,:INX,:SP_ID,:DEPTID,:XSSL,:LSDJ,:XSJE,:ZKJE,:FDBH,:JYSJ)",
-                        new
-                        {
-                            SKTNO = ticketInfo.cashierNo,
-                            JLBH = ticketInfo.flowNo,
-                            INX = goods.inx,
-                            SP_ID = goods.id,
-                            DEPTID = goods.deptId,
-                            XSSL = goods.count,
-                            LSDJ = CommonUtils.MoneyToDouble(goods.price),
-                            XSJE = CommonUtils.MoneyToDouble(goods.amount),
-                            ZKJE = CommonUtils.MoneyToDouble(goods.discount),
-                            FDBH = ticketInfo.storeId,
-                            JYSJ = ticketInfo.saleTime
-                        });
+                        GoodsRow(ticketInfo, goods));
                 }
                 SaveOrderToXsjl(_dataProvider, ticketInfo);
             }, out msgInfo);
@@ -174,21 +126,7 @@ namespace OrderService.Proc
                 StringBuilder sbSql = new StringBuilder();
                 sbSql.Append("INSERT INTO XSJL(SKTNO,JLBH,JZRQ,XSJE,DZFPDJ_BJ,SKY,FDBH,JYSJ,DDLY,HYID,XFJL_ID,SKTNO_OLD,JLBH_OLD)");
                 sbSql.Append(" VALUES(:SKTNO,:JLBH,:JZRQ,:XSJE,0,:SKY,:FDBH,:JYSJ,:DDLY,:HYID,:XFJL_ID,:SKTNO_OLD,:JLBH_OLD)");
-                InsertRow(_dataProvider, sbSql.ToString(), new
-                {
-                    SKTNO = ticketInfo.cashierNo,
-                    JLBH = ticketInfo.flowNo,
-                    JZRQ = ticketInfo.jzrq,
-                    XSJE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
-                    SKY = ticketInfo.personID,
-                    FDBH = ticketInfo.storeId,
-                    JYSJ = ticketInfo.saleTime,
-                    DDLY = ticketInfo.ddly,
-                    HYID = ticketInfo.vipid,
-                    XFJL_ID = serverBillId,
-                    SKTNO_OLD = ticketInfo.cashierNoOld,
-                    JLBH_OLD = ticketInfo.flowNoOld
-                });
+                InsertRow(_dataProvider, sbSql.ToString(), OrderRow(ticketInfo, serverBillId));
                 List<R_PosOrderSalerItemInfo> salers = ticketInfo.salerInfoList;
                 if (salers == null || salers.Count <= 0)
                 {
@@ -197,33 +135,16 @@ namespace OrderService.Proc
                 }
                 foreach (R_PosOrderSalerItemInfo saler in salers)
                 {
-                    InsertRow(_dataProvider, "INSERT INTO XSJLT(SKTNO,JLBH,TCKT_INX,YYYID,YYYDM,DEPTID) VALUES(:SKTNO,:JLBH,:TCKT_INX,:YYYID,:YYYDM,:DEPTID)",
-                        new { SKTNO = ticketInfo.cashierNo, JLBH = ticketInfo.flowNo, TCKT_INX = saler.tickInx, YYYID = saler.personId, YYYDM = saler.personCode, DEPTID = saler.personDeptId });
+                    InsertRow(_dataProvider, "INSERT INTO XSJLT(SKTNO,JLBH,TCKT_INX,YYYID,YYYDM,DEPTID) VALUES(:SKTNO,:JLBH,:TCKT_INX,:YYYID,:YYYDM,:DEPTID)", SalerRow(ticketInfo, saler));
                 }
                 foreach (R_PosGoodsItemInfo goods in ticketInfo.goodsList)
                 {
                     InsertRow(_dataProvider, "INSERT INTO XSJLC(SKTNO,JLBH,TCKT_INX,INX,INX_OLD,SP_ID,DEPTID,BMDM,XSSL,LSDJ,XSJE,YHJE,ZKJE) VALUES(:SKTNO,:JLBH,:TCKT_INX,:INX,:INX_OLD,:SP_ID,:DEPTID,:BMDM,:XSSL,:LSDJ,:XSJE,:YHJE,:ZKJE)",
-                        new
-                        {
-                            SKTNO = ticketInfo.cashierNo,
-                            JLBH = ticketInfo.flowNo,
-                            TCKT_INX = GetTcktInx(ticketInfo),
-                            INX = goods.inx,
-                            INX_OLD = goods.inx_old,
-                            SP_ID = goods.id,
-                            DEPTID = goods.deptId,
-                            BMDM = goods.deptCode,
-                            XSSL = goods.count,
-                            LSDJ = CommonUtils.MoneyToDouble(goods.price),
-                            XSJE = CommonUtils.MoneyToDouble(goods.amount),
-                            YHJE = CommonUtils.MoneyToDouble(goods.preferentialAmount),
-                            ZKJE = CommonUtils.MoneyToDouble(goods.discount)
-                        });
+                        GoodsRow(ticketInfo, goods));
                 }
                 for (int i = 0; ticketInfo.payList != null && i < ticketInfo.payList.Count; i++)
                 {
-                    InsertRow(_dataProvider, "INSERT INTO XSJLM(SKTNO,JLBH,SKFS,SKJE,YYJE) VALUES(:SKTNO,:JLBH,:SKFS,:SKJE,:YYJE)",
-                        new { SKTNO = ticketInfo.cashierNo, JLBH = ticketInfo.flowNo, SKFS = ticketInfo.payList[i].id, SKJE = CommonUtils.MoneyToDouble(ticketInfo.payList[i].money), YYJE = CommonUtils.MoneyToDouble(ticketInfo.payList[i].extraMoney) });
+                    InsertRow(_dataProvider, "INSERT INTO XSJLM(SKTNO,JLBH,SKFS,SKJE,YYJE) VALUES(:SKTNO,:JLBH,:SKFS,:SKJE,:YYJE)", PayRow(ticketInfo, i));
                 }
                 SaveOrderToXsjl(_dataProvider, ticketInfo);
             }, out msgInfo);
@@ -234,16 +155,95 @@ namespace OrderService.Proc
         /// </summary>
         private static void SaveOrderToXsjl(IDataProvider _dataProvider, R_PosOrderInfo ticketInfo)
         {
-            InsertRow(_dataProvider, "INSERT INTO ORDERTOXSJL(ORDERNO,SKTNO,JLBH) VALUES(:ORDERNO,:SKTNO,:JLBH)",
-                new { ORDERNO = ticketInfo.orderNo, SKTNO = ticketInfo.cashierNo, JLBH = ticketInfo.flowNo });
+            InsertRow(_dataProvider, "INSERT INTO ORDERTOXSJL(ORDERNO,SKTNO,JLBH) VALUES(:ORDERNO,:SKTNO,:JLBH)", OrderRow(ticketInfo, 0));
         }
 
         /// <summary>
-        /// 商品行所属的小票序号：第一个营业员的小票，没有营业员时为0
+        /// 订单头（POS_ORDER、XSJL）的值；SQL里没有占位符的值不绑定
         /// </summary>
-        private static int GetTcktInx(R_PosOrderInfo ticketInfo)
+        private static object OrderRow(R_PosOrderInfo ticketInfo, int serverBillId)
         {
-            return ticketInfo.salerInfoList != null && ticketInfo.salerInfoList.Count > 0 ? ticketInfo.salerInfoList[0].tickInx : 0;
+            return new
+            {
+                ORDERNO = ticketInfo.orderNo,
+                SKTNO = ticketInfo.cashierNo,
+                JLBH = ticketInfo.flowNo,
+                JZRQ = ticketInfo.jzrq,
+                DDGN = ticketInfo.orderFunction,
+                XSJE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
+                FDBH = ticketInfo.storeId,
+                JYSJ = ticketInfo.saleTime,
+                SKY = ticketInfo.personID,
+                DDLY = ticketInfo.ddly,
+                HYID = ticketInfo.vipid,
+                XFJL_ID = serverBillId,
+                YSRQ = ticketInfo.ysrq,
+                SKTNO_OLD = ticketInfo.cashierNoOld,
+                JLBH_OLD = ticketInfo.flowNoOld,
+                ORDERNO_OLD = ticketInfo.oldOrderNo
+            };
+        }
+
+        /// <summary>
+        /// 商品行（ORDER_ITEM、XSJLC、XSJLC_MOBILE）的值；商品行属于第一个营业员的小票，没有营业员时为小票0
+        /// </summary>
+        private static object GoodsRow(R_PosOrderInfo ticketInfo, R_PosGoodsItemInfo goods)
+        {
+            return new
+            {
+                ORDERNO = ticketInfo.orderNo,
+                SKTNO = ticketInfo.cashierNo,
+                JLBH = ticketInfo.flowNo,
+                TCKT_INX = ticketInfo.salerInfoList != null && ticketInfo.salerInfoList.Count > 0 ? ticketInfo.salerInfoList[0].tickInx : 0,
+                INX = goods.inx,
+                INX_OLD = goods.inx_old,
+                SP_ID = goods.id,
+                DEPTID = goods.deptId,
+                BMDM = goods.deptCode,
+                XSSL = goods.count,
+                LSDJ = CommonUtils.MoneyToDouble(goods.price),
+                XSJE = CommonUtils.MoneyToDouble(goods.amount),
+                ZKJE = CommonUtils.MoneyToDouble(goods.discount),
+                YHJE = CommonUtils.MoneyToDouble(goods.preferentialAmount),
+                FDBH = ticketInfo.storeId,
+                JYSJ = ticketInfo.saleTime
+            };
+        }
+
+        /// <summary>
+        /// 收款行（ORDER_PAY、XSJLM）的值
+        /// </summary>
+        private static object PayRow(R_PosOrderInfo ticketInfo, int inx)
+        {
+            R_PosOrderPayItemInfo payInfo = ticketInfo.payList[inx];
+            return new
+            {
+                ORDERNO = ticketInfo.orderNo,
+                SKTNO = ticketInfo.cashierNo,
+                JLBH = ticketInfo.flowNo,
+                INX = inx,
+                SKFS = payInfo.id,
+                LX = payInfo.type,
+                SKJE = CommonUtils.MoneyToDouble(payInfo.money),
+                YYJE = CommonUtils.MoneyToDouble(payInfo.extraMoney)
+            };
+        }
+
+        /// <summary>
+        /// 营业员小票（ORDER_YYY、XSJLT）的值
+        /// </summary>
+        private static object SalerRow(R_PosOrderInfo ticketInfo, R_PosOrderSalerItemInfo saler)
+        {
+            return new
+            {
+                ORDERNO = ticketInfo.orderNo,
+                SKTNO = ticketInfo.cashierNo,
+                JLBH = ticketInfo.flowNo,
+                TCKT_INX = saler.tickInx,
+                YYYID = saler.personId,
+                YYYDM = saler.personCode,
+                DEPTID = saler.personDeptId
+            };
         }
 
         /// <summary>
