@@ -98,6 +98,7 @@ namespace OrderService.Order
                                 LXR = ticketInfo.personID,
                                 LXDH = ticketInfo.djdList[i].phone,
                                 LR_SKT = lrsj,
+                                LR_CLSJ = lrsj,
                                 LR_SKY = ticketInfo.cashierNo,
                                 FDBH = ticketInfo.personID,
                                 LR_JZRQ = ticketInfo.jzrq,
@@ -182,6 +183,7 @@ namespace OrderService.Order
                         DJJE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
                         LXR = ticketInfo.personID,
                         LR_SKT = lrsj,
+                        LR_CLSJ = lrsj,
                         LR_SKY = ticketInfo.cashierNo,
                         FDBH = ticketInfo.personID,
                         LR_JZRQ = ticketInfo.jzrq,
@@ -364,7 +366,7 @@ namespace OrderService.Order
                         {
                             //参数错误，操作失败！
                             msgInfo = ErrorMsg.E2001("更新记账日期失败", "UpdateJzrq失败！", TipsMsg.GetTipInfo("20045"));
-                            // Returning here skips the commit.
+                            DbHelper.RollBackTransaction(_dataProvider);
                             return false;
                         }
                     }
@@ -372,6 +374,7 @@ namespace OrderService.Order
                     {
                         //参数错误，没有找到该笔交易！
                         msgInfo = ErrorMsg.E2001("更新记账日期失败", "未找到该笔交易！", TipsMsg.GetTipInfo("20045"));
+                        DbHelper.RollBackTransaction(_dataProvider);
                         return false;
                     }
                 }
@@ -432,7 +435,7 @@ namespace OrderService.Order
                 {
                     //参数错误，操作失败！
                     msgInfo = ErrorMsg.E2001("更新记账日期失败", "UpdateJzrq_105失败！", TipsMsg.GetTipInfo("20045"));
-                    // Returning here leaves the transaction without a commit.
+                    DbHelper.RollBackTransaction(_dataProvider);
                     return false;
                 }
                 DbHelper.CommitTransaction(_dataProvider);
