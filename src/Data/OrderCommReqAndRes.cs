@@ -53,6 +53,14 @@ namespace OrderService.Data.OrderCommReqAndRes
         public string flightNo;
         public int leaveType;
         public string leaveDate;
+        public string passengerName;
+        public string phone;
+        /// <summary>离岛卡年度额度、已用与剩余额度（分）</summary>
+        public int totalQuota;
+        public int usedQuota;
+        public int remainQuota;
+        /// <summary>分货单号</summary>
+        public int sortNo;
     }
 
     /// <summary>修改航班请求</summary>
