@@ -177,10 +177,25 @@ namespace OrderService.Proc
             return rstStr;
         }
 
-        // Placeholder until issue 3 (order checks) writes it.
+        /// <summary>
+        /// 将字典转换为字符串(商品ID、商品编码或商品条码)
+        /// </summary>
+        /// <param name="parameters">字典(key=value=商品ID/编码/条码)</param>
+        /// <returns>"1138,1189,1444"，空字典返回""</returns>
         private static string ParseToString(Dictionary<string, string> parameters)
         {
-            throw new NotImplementedException("issue 3");
+            var pEnumerator = parameters.GetEnumerator();
+            StringBuilder itemIds = new StringBuilder("");
+            while (pEnumerator.MoveNext())
+            {
+                itemIds.Append(pEnumerator.Current.Value).Append(",");
+            }
+            // 去掉最后一个,（空字典时没有）
+            if (itemIds.Length > 0)
+            {
+                itemIds.Length = itemIds.Length - 1;
+            }
+            return itemIds.ToString();
         }
 
         /// <summary>
@@ -646,10 +661,10 @@ namespace OrderService.Proc
                 if (!string.IsNullOrEmpty(projectCode) && projectCode == "LANVEZO")
                 {
                     DateTime dFhsj = DateTime.Now;
-                    // The accounting date defaults to the one from RCL_DB for this till and store.
+                    // The accounting date defaults to the one from the RCL day-close table.
                     // A jzrq supplied in the request takes its place and must be in "yyyyMMdd"
                     // form, or ParseExact throws and the catch returns false.
-                    DateTime jzrq = RCL_DB.GetJZRQByRCL(paramInfo.cashierNo, paramInfo.storeId);
+                    DateTime jzrq = OrderSave.getJZRQByRCL();
                     if (!string.IsNullOrEmpty(paramInfo.jzrq))
                     {
                         jzrq = DateTime.ParseExact(paramInfo.jzrq, "yyyyMMdd", System.Globalization.CultureInfo.CurrentCulture);
@@ -676,21 +691,19 @@ namespace OrderService.Proc
                         sbSql.Append(",FHSJ=:FHSJ");
                     }
                     sbSql.Append(" where SKTNO=:SKTNO AND JLBH=:JLBH");
-                    // The ORDERNO condition is added only when the looked-up orderNo is empty.
-                    // When orderNo was found, the update matches on till and record number alone.
-                    if (string.IsNullOrEmpty(orderNo))
+                    // The ORDERNO condition is added only when the lookup found an order number
+                    // (isTradeNo 0); otherwise the update matches on till and record number alone.
+                    if (!string.IsNullOrEmpty(orderNo))
                     {
                         sbSql.Append(" AND ORDERNO=:ORDERNO");
                     }
-                    // The update always uses the request's cashierNo and orderNum, not the sktno
-                    // and jlbh found by the lookup. For a serial-number lookup (isTradeNo 1),
-                    // orderNum is the LSH.
+                    // The update uses the sktno and jlbh found by the lookup.
                     var sqlParamNew = new
                     {
-                        p_jzrq = jzrq,
-                        p_fhsj = dFhsj,
-                        sktno = paramInfo.cashierNo,
-                        jlbh = paramInfo.orderNum.ToString(),
+                        JZRQ = jzrq,
+                        FHSJ = dFhsj,
+                        sktno = sktno,
+                        jlbh = jlbh.ToString(),
                         orderNo = orderNo
                     };
 

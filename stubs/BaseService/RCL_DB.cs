@@ -22,11 +22,5 @@ namespace BaseService.Common.DB
         {
             throw new NotImplementedException("issue 6");
         }
-
-        // Placeholder until issue 3 points its caller at OrderSave.getJZRQByRCL().
-        public static DateTime GetJZRQByRCL(string sktno, string storeId)
-        {
-            throw new NotImplementedException("issue 3");
-        }
     }
 }
