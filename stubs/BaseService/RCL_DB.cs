@@ -39,11 +39,5 @@ namespace BaseService.Common.DB
             }
             return jzrq;
         }
-
-        // Placeholder until issue 3 points its caller at OrderSave.getJZRQByRCL().
-        public static DateTime GetJZRQByRCL(string sktno, string storeId)
-        {
-            throw new NotImplementedException("issue 3");
-        }
     }
 }
