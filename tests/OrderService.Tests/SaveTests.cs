@@ -224,15 +224,15 @@ namespace OrderService.Tests
         }
 
         [Fact]
-        public void Version805_is_saved_without_crm_bill_and_read_back()
+        public void Version805_is_saved_without_crm_bill_and_read_back_with_the_NORRIMEX_accounting_date()
         {
             Reset();
             MsgInfo msg;
             R_PosOrderInfo t = Ticket("805", "T6F1");
             t.orderNo = "T6F0001";
             t.xfjlId = 6789;
-            R_SaveOrder res = Save(t, "JalroVia", out msg);
-            Assert.NotNull(res);
+            R_SaveOrder res = Save(t, "NORRIMEX", out msg);
+            Assert.Equal(OrderSave.getJZRQByRCL(), res.jzrq);
             DateTime jzrq;
             string sktno;
             int jlbh;
