@@ -1,4 +1,14 @@
 -- Tables kept by the replacements in stubs/ (the member CRM and CAAMS); filled by their issues.
+-- CAAMS: off-island cards (yearly quota and quota used, yuan) and the travellers' trips.
+CREATE TABLE IF NOT EXISTS CAAMS_CARD (
+  IDTYPE NUMBER(4) NOT NULL, IDNO VARCHAR2(40) NOT NULL, NAME VARCHAR2(100), MOBILE VARCHAR2(40),
+  QUOTA NUMBER(14,2), QUOTA_USED NUMBER(14,2)
+);
+CREATE TABLE IF NOT EXISTS CAAMS_TRIP (
+  IDTYPE NUMBER(4) NOT NULL, IDNO VARCHAR2(40) NOT NULL, FLIGHTNO VARCHAR2(20), FLIGHTDATE DATE,
+  DEPPORT VARCHAR2(20), ARRPORT VARCHAR2(20), LEAVETYPE NUMBER(4)
+);
+
 -- The member CRM (stubs/Crm/Crm.cs): members with their point balance, bills, pending cancel records.
 CREATE TABLE IF NOT EXISTS CRM_HYK (
   HYID NUMBER(10) NOT NULL, HYKNO VARCHAR2(40), HYKTYPE NUMBER(10), SJHM VARCHAR2(20), JF NUMBER(14,2) DEFAULT 0
