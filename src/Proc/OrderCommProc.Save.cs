@@ -19,26 +19,26 @@ namespace OrderService.Proc
         public static bool SaveSKTDJD_705(R_PosOrderInfo ticketInfo, out MsgInfo msgInfo)
         {
             msgInfo = null;
-            DataProvider.IDataProvider _dataProvider = null;
+            IDataProvider _dataProvider = null;
             try
             {
-                _dataProvider = CommonService.Utils.Db.DbHelper.PosProvider(ticketInfo.storeId);
-                CommonService.Utils.Db.DbHelper.BeginTransaction(_dataProvider);
-                if (Order.OrderSave.SaveSKTDJD_IPOS(_dataProvider, ticketInfo, out msgInfo)
-                    && Order.OrderSave.SaveSKTDJD_SP(_dataProvider, ticketInfo, out msgInfo)
-                    && Order.OrderSave.SaveSKTDJD_SK(_dataProvider, ticketInfo, out msgInfo))
+                _dataProvider = DbHelper.PosProvider(ticketInfo.storeId);
+                DbHelper.BeginTransaction(_dataProvider);
+                if (OrderSave.SaveSKTDJD_IPOS(_dataProvider, ticketInfo, out msgInfo)
+                    && OrderSave.SaveSKTDJD_SP(_dataProvider, ticketInfo, out msgInfo)
+                    && OrderSave.SaveSKTDJD_SK(_dataProvider, ticketInfo, out msgInfo))
                 {
-                    CommonService.Utils.Db.DbHelper.CommitTransaction(_dataProvider);
+                    DbHelper.CommitTransaction(_dataProvider);
                     return true;
                 }
-                CommonService.Utils.Db.DbHelper.RollBackTransaction(_dataProvider);
+                DbHelper.RollBackTransaction(_dataProvider);
                 msgInfo = ErrorMsg.E2001("保存定金单失败！");
                 return false;
             }
             catch (Exception ex)
             {
-                CommonService.Utils.Db.DbHelper.RollBackTransaction(_dataProvider);
-                CommonService.LogHelper.Error("SaveSKTDJD_705异常！", ex);
+                DbHelper.RollBackTransaction(_dataProvider);
+                LogHelper.Error("SaveSKTDJD_705异常！", ex);
                 msgInfo = ErrorMsg.E1002("保存定金单失败", "", ex);
                 return false;
             }
