@@ -1,4 +1,5 @@
 -- Tables kept by the replacements in stubs/ (the member CRM and CAAMS); filled by their issues.
+
 -- CAAMS: off-island cards (yearly quota and quota used, yuan) and the travellers' trips.
 CREATE TABLE IF NOT EXISTS CAAMS_CARD (
   IDTYPE NUMBER(4) NOT NULL, IDNO VARCHAR2(40) NOT NULL, NAME VARCHAR2(100), MOBILE VARCHAR2(40),
