@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using CommonService;
+using CommonService.CrmData;
 using CommonService.PubData;
 using CommonService.Utils.Common;
 using CommonService.Utils.Db;
+using CrmService.Data;
+using CrmService.Query;
 using DataProvider;
 using OrderService.Data;
 using OrderService.Order;
@@ -305,10 +308,23 @@ namespace OrderService.Proc
             return true;
         }
 
-        // Placeholder until issue 7 (the member CRM) writes it.
+        /// <summary>
+        /// 105订单记入CRM确认的本次积分，累计积分为会员记账后的积分余额
+        /// </summary>
         public static bool UpdatePosOrder_105(R_PosOrderInfo ticketInfo, double billCent, out MsgInfo msgInfo)
         {
-            throw new NotImplementedException("issue 7");
+            QueryMemberInfoReq req = new QueryMemberInfoReq();
+            req.condType = 1;
+            req.condValue = ticketInfo.vipid.ToString();
+            req.sktno = ticketInfo.cashierNo;
+            req.storeCode = ticketInfo.storeCode;
+            VipCard vipCard = new VipCard();
+            msgInfo = null;
+            if (!CrmQuery.GetVipCard(req, ref vipCard, ref msgInfo))
+            {
+                return false;
+            }
+            return OrderProc_DALLETIA.UpdateMember(ticketInfo.orderNo, billCent, DbUtils.GetDouble(vipCard.validCent), 0, out msgInfo, true);
         }
     }
 }
