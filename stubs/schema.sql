@@ -1,4 +1,4 @@
--- Tables kept by the replacements in stubs/ (the member CRM and CAAMS); filled by their issues.
+-- Tables kept by the replacements in stubs/ (the member CRM and CAAMS).
 
 -- CAAMS: off-island cards (yearly quota and quota used, yuan) and the travellers' trips.
 CREATE TABLE IF NOT EXISTS CAAMS_CARD (
