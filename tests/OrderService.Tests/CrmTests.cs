@@ -56,11 +56,6 @@ namespace OrderService.Tests
             }
         }
 
-        private static string Row(string sql)
-        {
-            return Convert.ToString(TestDb.Scalar(sql));
-        }
-
         [Fact]
         public void Member_sale_confirms_the_bill_records_its_points_on_the_order_and_raises_the_balance()
         {
@@ -70,12 +65,12 @@ namespace OrderService.Tests
             R_PosOrderInfo sale = Ticket("T7A1", 7001, 12345);
             Assert.True(Save(sale, "JalroVia", out msg, out res));
             Assert.Equal(123, res.cent);
-            string bill = Row("select BILLID||'|'||STATUS||'|'||JE||'|'||JF||'|'||ORDERNO||'|'||JLBH from CRM_BILL where HYID=7001");
+            string bill = TestDb.Row("select BILLID||'|'||STATUS||'|'||JE||'|'||JF||'|'||ORDERNO||'|'||JLBH from CRM_BILL where HYID=7001");
             Assert.Equal(res.serverBillId + "|1|123.45|123.00|" + sale.orderNo + "|" + res.flowNo, bill);
-            Assert.Equal("223.00", Row("select JF from CRM_HYK where HYID=7001"));
+            Assert.Equal("223.00", TestDb.Row("select JF from CRM_HYK where HYID=7001"));
             string where = " where ORDERNO='" + sale.orderNo + "'";
-            Assert.Equal("123.00|" + res.serverBillId, Row("select JYJF||'|'||XFJL_ID from POS_ORDER" + where));
-            Assert.Equal("7001|123.00|223.00", Row("select HYID||'|'||BCJF||'|'||LJJF from ORDER_MEM" + where));
+            Assert.Equal("123.00|" + res.serverBillId, TestDb.Row("select JYJF||'|'||XFJL_ID from POS_ORDER" + where));
+            Assert.Equal("7001|123.00|223.00", TestDb.Row("select HYID||'|'||BCJF||'|'||LJJF from ORDER_MEM" + where));
         }
 
         [Fact]
@@ -87,17 +82,17 @@ namespace OrderService.Tests
             R_PosOrderInfo back = Ticket("T7B1", 7002, -3099);
             Assert.True(Save(back, "JalroVia", out msg, out res));
             Assert.Equal(-30, res.cent);
-            Assert.Equal("20.00", Row("select JF from CRM_HYK where HYID=7002"));
-            Assert.Equal("-30.99|-30.00|1", Row("select JE||'|'||JF||'|'||STATUS from CRM_BILL where BILLID=" + res.serverBillId));
-            Assert.Equal("-30.00|20.00", Row("select BCJF||'|'||LJJF from ORDER_MEM where ORDERNO='" + back.orderNo + "'"));
-            Assert.Equal("0", Row("select count(*) from CRM_CANCEL where SKTNO='T7B1'"));
+            Assert.Equal("20.00", TestDb.Row("select JF from CRM_HYK where HYID=7002"));
+            Assert.Equal("-30.99|-30.00|1", TestDb.Row("select JE||'|'||JF||'|'||STATUS from CRM_BILL where BILLID=" + res.serverBillId));
+            Assert.Equal("-30.00|20.00", TestDb.Row("select BCJF||'|'||LJJF from ORDER_MEM where ORDERNO='" + back.orderNo + "'"));
+            Assert.Equal("0", TestDb.Row("select count(*) from CRM_CANCEL where SKTNO='T7B1'"));
 
             R_PosOrderInfo tooMuch = Ticket("T7B2", 7002, -2100);
             Assert.False(Save(tooMuch, "JalroVia", out msg, out res));
             Assert.True(res.needBuyCent);
             Assert.Contains("积分不足", msg.msg);
-            Assert.Equal("0", Row("select count(*) from POS_ORDER where ORDERNO='" + tooMuch.orderNo + "'"));
-            Assert.Equal("20.00|0", Row("select JF||'|'||(select STATUS from CRM_BILL where SKTNO='T7B2') from CRM_HYK where HYID=7002"));
+            Assert.Equal("0", TestDb.Row("select count(*) from POS_ORDER where ORDERNO='" + tooMuch.orderNo + "'"));
+            Assert.Equal("20.00|0", TestDb.Row("select JF||'|'||(select STATUS from CRM_BILL where SKTNO='T7B2') from CRM_HYK where HYID=7002"));
         }
 
         [Fact]
@@ -111,14 +106,14 @@ namespace OrderService.Tests
             sale.condValue = "18700007002";
             Assert.True(Save(sale, "IXTENO", out msg, out res));
             Assert.Equal(10, res.cent);
-            Assert.Equal("7002|10.00|60.00", Row("select HYID||'|'||BCJF||'|'||LJJF from ORDER_MEM where ORDERNO='" + sale.orderNo + "'"));
+            Assert.Equal("7002|10.00|60.00", TestDb.Row("select HYID||'|'||BCJF||'|'||LJJF from ORDER_MEM where ORDERNO='" + sale.orderNo + "'"));
 
             R_PosOrderInfo unknown = Ticket("T7C2", 0, 1000);
             unknown.condType = 2;
             unknown.condValue = "T7X001";
             Assert.False(Save(unknown, "IXTENO", out msg, out res));
             Assert.Contains("会员不存在", msg.msg);
-            Assert.Equal("0", Row("select count(*) from POS_ORDER where SKTNO='T7C2'"));
+            Assert.Equal("0", TestDb.Row("select count(*) from POS_ORDER where SKTNO='T7C2'"));
         }
 
         [Fact]
@@ -133,15 +128,15 @@ namespace OrderService.Tests
                 R_PosOrderInfo local = Ticket("T7D1", 7004, 1000);
                 Assert.True(Save(local, "JalroVia", out msg, out res));
                 Assert.Equal("T7L004|7001|金卡", local.vipNo + "|" + local.vipType + "|" + local.vipTypeName);
-                Assert.Equal("7004|7001|T7L004", Row("select HYID||'|'||HYKTYPE||'|'||HYKNO from ORDER_MEM where ORDERNO='" + local.orderNo + "'"));
+                Assert.Equal("7004|7001|T7L004", TestDb.Row("select HYID||'|'||HYKTYPE||'|'||HYKNO from ORDER_MEM where ORDERNO='" + local.orderNo + "'"));
                 Assert.Equal(0, res.serverBillId);
 
                 // a member unknown locally is saved with blank member fields
                 R_PosOrderInfo unknown = Ticket("T7D2", 7001, 1000);
                 Assert.True(Save(unknown, "JalroVia", out msg, out res));
                 Assert.Equal("||", unknown.vipNo + "|" + unknown.vipType + "|" + unknown.vipTypeName);
-                Assert.Equal("0", Row("select count(*) from CRM_BILL where HYID in (7001,7004)"));
-                Assert.Equal("100.00", Row("select JF from CRM_HYK where HYID=7001"));
+                Assert.Equal("0", TestDb.Row("select count(*) from CRM_BILL where HYID in (7001,7004)"));
+                Assert.Equal("100.00", TestDb.Row("select JF from CRM_HYK where HYID=7001"));
             }
             finally
             {
@@ -161,7 +156,7 @@ namespace OrderService.Tests
                 Assert.True(Save(sale, project, out msg, out res));
                 Assert.Equal(0, res.serverBillId);
                 Assert.Equal(10, res.cent);
-                Assert.Equal(res.flowNo.ToString(), Row("select L.JLBH from HIS_CRMLOG L,CRM_BILL B where L.XFJL_ID=B.BILLID and B.SKTNO='" + sale.cashierNo + "'"));
+                Assert.Equal(res.flowNo.ToString(), TestDb.Row("select L.JLBH from HIS_CRMLOG L,CRM_BILL B where L.XFJL_ID=B.BILLID and B.SKTNO='" + sale.cashierNo + "'"));
             }
         }
     }

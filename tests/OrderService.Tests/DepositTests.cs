@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using CommonService.PubData;
 using CommonService.Utils.Db;
@@ -23,11 +22,6 @@ namespace OrderService.Tests
                 "delete from SKTPOS_ORDER where ORDERNO like 'T5%'", "delete from ORDER_PAY_DJD where ORDERNO like 'T5%'",
                 "delete from ORDER_DJD_CLJL where ORDERNO like 'T5%'");
             TestDb.Exec(inserts);
-        }
-
-        private static string Row(string sql)
-        {
-            return string.Join("|", TestDb.Query(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
         private static R_PosOrderInfo Ticket(long flowNo, int orderFunction, string orderNo, string oldOrderNo, int totalMoney, params R_PosOrderDjdItemInfo[] djd)
@@ -61,14 +55,14 @@ namespace OrderService.Tests
             {
                 TestDb.SetSetting("PROJECTCODE", "");
             }
-            Assert.Equal("R2|T5D1|300.00|0.50|2|0|501", Row("select LBDM,ORDERNO,DJJE,YE,DJLX,DJLX_CX,STATUS from SKTDJD where JLBH='T5011'"));
+            Assert.Equal("R2|T5D1|300.00|0.50|2|0|501", TestDb.Row("select LBDM,ORDERNO,DJJE,YE,DJLX,DJLX_CX,STATUS from SKTDJD where JLBH='T5011'"));
             Assert.Equal(SaleTime, TestDb.Scalar("select LR_CLSJ from SKTDJD where JLBH='T5011'"));
-            Assert.Equal("1|5001|150.00|2.0000|300.00", Row("select INX,SP_ID,LSDJ,SL,JE from SKTDJD_SP where JLBH='T5011'"));
-            Assert.Equal("501|300.00|300.00", Row("select SKFSID,SKJE,YE from SKTDJD_SK where JLBH='T5011'"));
+            Assert.Equal("1|5001|150.00|2.0000|300.00", TestDb.Row("select INX,SP_ID,LSDJ,SL,JE from SKTDJD_SP where JLBH='T5011'"));
+            Assert.Equal("501|300.00|300.00", TestDb.Row("select SKFSID,SKJE,YE from SKTDJD_SK where JLBH='T5011'"));
 
             // Without the project the extended columns stay empty.
             Assert.True(OrderCommProc.SaveSKTDJD_705(Ticket(2, 1, "T5D2", "", 30000, Djd(0)), out msgInfo));
-            Assert.Equal("||300.00|501", Row("select LBDM,ORDERNO,DJJE,STATUS from SKTDJD where JLBH='T5012'"));
+            Assert.Equal("||300.00|501", TestDb.Row("select LBDM,ORDERNO,DJJE,STATUS from SKTDJD where JLBH='T5012'"));
         }
 
         [Fact]
@@ -78,11 +72,11 @@ namespace OrderService.Tests
                 "insert into SKTDJD(JLBH,ORDERNO,LBDM,STATUS) values('T5016','T5D6','R2','0')");
             MsgInfo msgInfo;
             Assert.True(OrderCommProc.SaveSKTDJD_705(Ticket(3, 1, "T5D3", "T5D0", 10000, Djd(1, money: 5000)), out msgInfo));
-            Assert.Equal("1|S3|50.00|", Row("select STATUS,LBDM,YE,FH_SKT from SKTDJD where ORDERNO='T5D0'"));
+            Assert.Equal("1|S3|50.00|", TestDb.Row("select STATUS,LBDM,YE,FH_SKT from SKTDJD where ORDERNO='T5D0'"));
             Assert.True(OrderCommProc.SaveSKTDJD_705(Ticket(4, 1, "T5D4", "T5D0", 10000, Djd(2)), out msgInfo));
-            Assert.Equal("1|CR2|T501|P5", Row("select STATUS,LBDM,FH_SKT,FH_SKY from SKTDJD where ORDERNO='T5D0'"));
+            Assert.Equal("1|CR2|T501|P5", TestDb.Row("select STATUS,LBDM,FH_SKT,FH_SKY from SKTDJD where ORDERNO='T5D0'"));
             Assert.True(OrderCommProc.SaveSKTDJD_705(Ticket(6, 6, "T5D7", "T5D6", 10000), out msgInfo));
-            Assert.Equal("1|CR2|T501", Row("select STATUS,LBDM,FH_SKT from SKTDJD where ORDERNO='T5D6'"));
+            Assert.Equal("1|CR2|T501", TestDb.Row("select STATUS,LBDM,FH_SKT from SKTDJD where ORDERNO='T5D6'"));
             try
             {
                 TestDb.SetSetting("PROJECTCODE", "JalroVia");
@@ -92,7 +86,7 @@ namespace OrderService.Tests
             {
                 TestDb.SetSetting("PROJECTCODE", "");
             }
-            Assert.Equal("CR2|-300.00|-300.00|20240501|55|1", Row("select LBDM,DJJE,YE,XSRQ_JZ,HYID,DJLX from SKTDJD where JLBH='T5015'"));
+            Assert.Equal("CR2|-300.00|-300.00|20240501|55|1", TestDb.Row("select LBDM,DJJE,YE,XSRQ_JZ,HYID,DJLX from SKTDJD where JLBH='T5015'"));
 
             // A failing payment part rolls back the deposit and goods rows already written.
             R_PosOrderInfo broken = Ticket(8, 1, "T5D8", "", 30000, Djd(0));
@@ -118,7 +112,7 @@ namespace OrderService.Tests
                 "insert into SKTDJD(ORDERNO,LBDM,XSRQ_JZ) values('T5J2','R2','20240101')");
             MsgInfo msgInfo;
             Assert.True(OrderSave.UpdateJzrq(Jzrq("", "2030-01-02", "T5J1", "T5J2"), out msgInfo));
-            Assert.Equal("20300102|20300102", Row("select XSRQ_JZ from SKTDJD where ORDERNO like 'T5J%'"));
+            Assert.Equal("20300102|20300102", TestDb.Row("select XSRQ_JZ from SKTDJD where ORDERNO like 'T5J%'"));
 
             Assert.False(OrderSave.UpdateJzrq(Jzrq("", "2031-01-01", "T5J1", "T5JX"), out msgInfo));
             Assert.Equal(2001, msgInfo.code);
@@ -160,9 +154,9 @@ namespace OrderService.Tests
             Assert.True(OrderSave.UpdatePos_orderDJDStatus_105(provider, ticket, out msg));
             DbHelper.CommitTransaction(provider);
 
-            Assert.Equal("1|T5U0|" + SaleTime, Row("select DJDSTATUS,DJDCLORDERNO,DJDSYRQ from POS_ORDER where ORDERNO='T5U1'"));
-            Assert.Equal("501|1.50|T5U0|0|502|2.00|T5U0|1", Row("select SKFS,SKJE,DJDH,DJDINX from ORDER_PAY_DJD where ORDERNO='T5U1' order by SKFS"));
-            Assert.Equal("T5U1|1|501|1.00|501|V5|9|T5U1|1|502|2.00|501|V5|9", Row("select CLORDERNO,CZLX,SKFS,SKJE,PARAM1,PARAM3,CL_JLBH from ORDER_DJD_CLJL where ORDERNO='T5U0' order by SKFS"));
+            Assert.Equal("1|T5U0|" + SaleTime, TestDb.Row("select DJDSTATUS,DJDCLORDERNO,DJDSYRQ from POS_ORDER where ORDERNO='T5U1'"));
+            Assert.Equal("501|1.50|T5U0|0|502|2.00|T5U0|1", TestDb.Row("select SKFS,SKJE,DJDH,DJDINX from ORDER_PAY_DJD where ORDERNO='T5U1' order by SKFS"));
+            Assert.Equal("T5U1|1|501|1.00|501|V5|9|T5U1|1|502|2.00|501|V5|9", TestDb.Row("select CLORDERNO,CZLX,SKFS,SKJE,PARAM1,PARAM3,CL_JLBH from ORDER_DJD_CLJL where ORDERNO='T5U0' order by SKFS"));
         }
 
         [Fact]
@@ -181,20 +175,20 @@ namespace OrderService.Tests
                 Assert.Equal("", msg);
                 Assert.True(OrderSave.UpdatePos_orderDJDStatus_105(provider, Ticket(11, 1, "T5F2", "", 300, Djd(1, "T5S2")), out msg));
                 Assert.NotEqual("", msg);
-                Assert.Equal("1|T5S1|0|", Row("select DJDSTATUS,DJDCLORDERNO from POS_ORDER where ORDERNO in ('T5F1','T5F2') order by ORDERNO"));
+                Assert.Equal("1|T5S1|0|", TestDb.Row("select DJDSTATUS,DJDCLORDERNO from POS_ORDER where ORDERNO in ('T5F1','T5F2') order by ORDERNO"));
 
                 // Cancelling works once, from status 0 only.
                 Assert.True(OrderSave.UpdatePos_orderDJDStatus_105(provider, Ticket(12, 1, "T5F3", "T5S3", 300, Djd(2)), out msg));
                 Assert.False(OrderSave.UpdatePos_orderDJDStatus_105(provider, Ticket(12, 1, "T5F3", "T5S3", 300, Djd(2)), out msg));
-                Assert.Equal("2|T5S3", Row("select DJDSTATUS,DJDCLORDERNO from POS_ORDER where ORDERNO='T5F3'"));
+                Assert.Equal("2|T5S3", TestDb.Row("select DJDSTATUS,DJDCLORDERNO from POS_ORDER where ORDERNO='T5F3'"));
 
                 // An order no longer in POS_ORDER is marked in the history table.
                 Assert.True(OrderSave.UpdatePos_orderStatus_105(provider, Ticket(13, 1, "T5F4", "", 300, Djd(1, "T5S4", "503", 100)), out msg));
-                Assert.Equal("1|T5S4", Row("select DJDSTATUS,DJDCLORDERNO from SKTPOS_ORDER where ORDERNO='T5F4'"));
+                Assert.Equal("1|T5S4", TestDb.Row("select DJDSTATUS,DJDCLORDERNO from SKTPOS_ORDER where ORDERNO='T5F4'"));
 
                 // A returned deposit is logged against the old order, net of the extra money.
                 Assert.True(OrderSave.SaveORDER_DJD_CLJL(provider, Ticket(14, 1, "T5F5", "T5F6", 300, Djd(2)), out msg));
-                Assert.Equal("T5F5|2|501|2.00", Row("select CLORDERNO,CZLX,SKFS,SKJE from ORDER_DJD_CLJL where ORDERNO='T5F6'"));
+                Assert.Equal("T5F5|2|501|2.00", TestDb.Row("select CLORDERNO,CZLX,SKFS,SKJE from ORDER_DJD_CLJL where ORDERNO='T5F6'"));
             }
         }
 

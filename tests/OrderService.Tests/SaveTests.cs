@@ -72,11 +72,6 @@ namespace OrderService.Tests
             }
         }
 
-        private static string Row(string sql)
-        {
-            return Convert.ToString(TestDb.Scalar(sql));
-        }
-
         [Fact]
         public void Version105_numbers_saves_resend_returns_first_save_and_return_takes_original()
         {
@@ -90,18 +85,18 @@ namespace OrderService.Tests
             Assert.Equal("601" + DateTime.Now.ToString("yyMMdd") + "1" + (res.flowNo % 1000000).ToString("D6"), sale.orderNo);
             Assert.Equal(DateTime.Today.AddDays(3), res.jzrq);
             string where = " where ORDERNO='" + sale.orderNo + "'";
-            Assert.Equal("T6A1|" + res.flowNo + "|1|0|24.00|601|6201", Row("select SKTNO||'|'||JLBH||'|'||STATUS||'|'||DDGN||'|'||XSJE||'|'||FDBH||'|'||SKY from POS_ORDER" + where));
-            Assert.Equal("2|40.00", Row("select count(*)||'|'||sum(XSJE+ZKJE+LSDJ) from ORDER_ITEM" + where + " and DEPTID=6001"));
+            Assert.Equal("T6A1|" + res.flowNo + "|1|0|24.00|601|6201", TestDb.Row("select SKTNO||'|'||JLBH||'|'||STATUS||'|'||DDGN||'|'||XSJE||'|'||FDBH||'|'||SKY from POS_ORDER" + where));
+            Assert.Equal("2|40.00", TestDb.Row("select count(*)||'|'||sum(XSJE+ZKJE+LSDJ) from ORDER_ITEM" + where + " and DEPTID=6001"));
             // payments spread over the goods by amount, the last line taking the rest
-            Assert.Equal("14.25|3.75|4.75|1.25", Row("select group_concat(SKJE order by SKFS,INX separator '|') from ORDER_ITEM_PAY" + where));
-            Assert.Equal("601:18.00|602:6.00", Row("select group_concat(SKFS||':'||SKJE order by INX separator '|') from ORDER_PAY" + where));
-            Assert.Equal("6101|T6Y1", Row("select YYYID||'|'||YYYDM from ORDER_YYY" + where));
+            Assert.Equal("14.25|3.75|4.75|1.25", TestDb.Row("select group_concat(SKJE order by SKFS,INX separator '|') from ORDER_ITEM_PAY" + where));
+            Assert.Equal("601:18.00|602:6.00", TestDb.Row("select group_concat(SKFS||':'||SKJE order by INX separator '|') from ORDER_PAY" + where));
+            Assert.Equal("6101|T6Y1", TestDb.Row("select YYYID||'|'||YYYDM from ORDER_YYY" + where));
 
             R_PosOrderInfo resend = Ticket("105", "T6A2");
             resend.orderNo = sale.orderNo;
             R_SaveOrder again = Save(resend, "JalroVia", out msg);
             Assert.Equal("T6A1|" + res.flowNo + "|" + res.jzrq, again.cashierNo + "|" + again.flowNo + "|" + again.jzrq);
-            Assert.Equal("1", Row("select count(*) from POS_ORDER where SKTNO like 'T6A%'"));
+            Assert.Equal("1", TestDb.Row("select count(*) from POS_ORDER where SKTNO like 'T6A%'"));
 
             R_PosOrderInfo ret = Ticket("105", "T6A1");
             ret.totalMoney = -1000;
@@ -111,7 +106,7 @@ namespace OrderService.Tests
             ret.payList = new List<R_PosOrderPayItemInfo> { new R_PosOrderPayItemInfo { id = "601", type = "1", money = -1000 } };
             Assert.NotNull(Save(ret, "JalroVia", out msg));
             Assert.Equal("T6A1|" + res.flowNo + "|" + sale.orderNo + "|-10.00",
-                Row("select SKTNO_OLD||'|'||JLBH_OLD||'|'||ORDERNO_OLD||'|'||XSJE from POS_ORDER where ORDERNO='" + ret.orderNo + "'"));
+                TestDb.Row("select SKTNO_OLD||'|'||JLBH_OLD||'|'||ORDERNO_OLD||'|'||XSJE from POS_ORDER where ORDERNO='" + ret.orderNo + "'"));
         }
 
         [Fact]
@@ -137,10 +132,10 @@ namespace OrderService.Tests
             Assert.NotNull(res);
             Assert.Equal(new DateTime(2008, 1, 1), res.jzrq);
             string where = " where ORDERNO='" + ticket.orderNo + "'";
-            Assert.Equal("61001|2008-01-01 00:00:00|" + DateTime.Today.ToString("yyyy/MM/dd"), Row("select JLBH||'|'||JZRQ||'|'||YSRQ from POS_ORDER" + where));
-            Assert.Equal("23|13|T6Q1|6.00", Row("select SKFS||'|'||LX||'|'||KH||'|'||SKJE from ORDER_PAYMENT_DETAIL" + where));
-            Assert.Equal("23:23", Row("select SKFS||':'||LX from ORDER_PAY" + where + " and INX=1"));
-            Assert.Equal("T6P1", Row("select YYYDM from ORDER_YYY" + where));
+            Assert.Equal("61001|2008-01-01 00:00:00|" + DateTime.Today.ToString("yyyy/MM/dd"), TestDb.Row("select JLBH||'|'||JZRQ||'|'||YSRQ from POS_ORDER" + where));
+            Assert.Equal("23|13|T6Q1|6.00", TestDb.Row("select SKFS||'|'||LX||'|'||KH||'|'||SKJE from ORDER_PAYMENT_DETAIL" + where));
+            Assert.Equal("23:23", TestDb.Row("select SKFS||':'||LX from ORDER_PAY" + where + " and INX=1"));
+            Assert.Equal("T6P1", TestDb.Row("select YYYDM from ORDER_YYY" + where));
             Assert.True(OrderProc_LANVEZO.CheckFP_LANVEZO("601", ticket.orderNo, 0));
             TestDb.Exec("update SPXX set HSFS=5 where SP_ID=6002");
             Assert.False(OrderProc_LANVEZO.CheckFP_LANVEZO("601", ticket.orderNo, 0));
@@ -148,7 +143,7 @@ namespace OrderService.Tests
             R_PosOrderInfo resend = lanvezo();
             resend.couponList = ticket.couponList;
             Assert.Equal(new DateTime(2008, 1, 1), Save(resend, "LANVEZO", out msg).jzrq);
-            Assert.Equal("1", Row("select count(*) from POS_ORDER where SKTNO='T6L1'"));
+            Assert.Equal("1", TestDb.Row("select count(*) from POS_ORDER where SKTNO='T6L1'"));
         }
 
         [Fact]
@@ -167,8 +162,8 @@ namespace OrderService.Tests
             Assert.Equal("T6B1|" + res.flowNo + "|" + DateTime.Today, sktno + "|" + jlbh + "|" + jzrq);
             Assert.True(OrderSave.CheckOrderXSJL("T6B1", res.flowNo, "601"));
             // the lines join their saler's ticket the way SKPFPCH reads them
-            Assert.Equal("2|6101", Row("select count(*)||'|'||max(B.YYYID) from XSJLC A,XSJLT B where A.SKTNO=B.SKTNO and A.JLBH=B.JLBH and A.TCKT_INX=B.TCKT_INX and A.SKTNO='T6B1'"));
-            Assert.Equal("24.00|24.00", Row("select (select XSJE from XSJL where SKTNO='T6B1')||'|'||sum(SKJE) from XSJLM where SKTNO='T6B1'"));
+            Assert.Equal("2|6101", TestDb.Row("select count(*)||'|'||max(B.YYYID) from XSJLC A,XSJLT B where A.SKTNO=B.SKTNO and A.JLBH=B.JLBH and A.TCKT_INX=B.TCKT_INX and A.SKTNO='T6B1'"));
+            Assert.Equal("24.00|24.00", TestDb.Row("select (select XSJE from XSJL where SKTNO='T6B1')||'|'||sum(SKJE) from XSJLM where SKTNO='T6B1'"));
             R_PosOrderInfo resend = Ticket("801", "T6B1");
             resend.orderNo = "T6B0001";
             Assert.Equal(res.flowNo, Save(resend, "JalroVia", out msg).flowNo);
@@ -181,10 +176,10 @@ namespace OrderService.Tests
             open.payList = null;
             Assert.NotNull(Save(open, "JalroVia", out msg));
             Assert.True(OrderSave.CheckOrderToOpenOrder("T6B2", "62001", "601"));
-            Assert.Equal("2|24.00", Row("select count(*)||'|'||sum(XSJE) from XSJLC_MOBILE where SKTNO='T6B2'"));
+            Assert.Equal("2|24.00", TestDb.Row("select count(*)||'|'||sum(XSJE) from XSJLC_MOBILE where SKTNO='T6B2'"));
             Assert.False(OrderSave.CheckOrderXSJL("T6B2", 62001, "601"));
             Assert.Equal(62001, Save(open, "JalroVia", out msg).flowNo);
-            Assert.Equal("2", Row("select count(*) from XSJLC_MOBILE where SKTNO='T6B2'"));
+            Assert.Equal("2", TestDb.Row("select count(*) from XSJLC_MOBILE where SKTNO='T6B2'"));
         }
 
         [Fact]
@@ -202,7 +197,7 @@ namespace OrderService.Tests
             };
             Assert.NotNull(Save(ticket(), "JalroVia", out msg));
             Assert.True(OrderSave.CheckOrderXSJL("T6C1", 63001, "601"));
-            Assert.Equal("6789|T6BM1", Row("select XFJL_ID||'|'||(select DEPTID from XSJLT where SKTNO='T6C1') from XSJL where SKTNO='T6C1'"));
+            Assert.Equal("6789|T6BM1", TestDb.Row("select XFJL_ID||'|'||(select DEPTID from XSJLT where SKTNO='T6C1') from XSJL where SKTNO='T6C1'"));
 
             Assert.Null(Save(ticket(), "JalroVia", out msg));
             Assert.Contains("该小票号已经存在", msg.msg);
@@ -220,7 +215,7 @@ namespace OrderService.Tests
             t.orderNo = "T6D0001";
             t.djdList = new List<R_PosOrderDjdItemInfo> { new R_PosOrderDjdItemInfo { djdstatus = 0, phone = "13800006001", ye = 2400 } };
             Assert.NotNull(Save(t, "JalroVia", out msg));
-            Assert.Equal("24.00|2|2", Row("select DJJE||'|'||(select count(*) from SKTDJD_SP where JLBH='T6D164001')||'|'||(select count(*) from SKTDJD_SK where JLBH='T6D164001') from SKTDJD where JLBH='T6D164001'"));
+            Assert.Equal("24.00|2|2", TestDb.Row("select DJJE||'|'||(select count(*) from SKTDJD_SP where JLBH='T6D164001')||'|'||(select count(*) from SKTDJD_SK where JLBH='T6D164001') from SKTDJD where JLBH='T6D164001'"));
         }
 
         [Fact]
@@ -238,7 +233,7 @@ namespace OrderService.Tests
             int jlbh;
             Assert.True(OrderSave.CheckOrderOnline("T6F0001", "601", out jzrq, out sktno, out jlbh));
             Assert.Equal(res.flowNo, jlbh);
-            Assert.Equal("0", Row("select XFJL_ID from XSJL where SKTNO='T6F1'"));
+            Assert.Equal("0", TestDb.Row("select XFJL_ID from XSJL where SKTNO='T6F1'"));
         }
 
         [Fact]
@@ -263,8 +258,8 @@ namespace OrderService.Tests
             Assert.NotNull(res);
             Assert.Equal(DateTime.Today.AddDays(5), res.jzrq);
             Assert.Equal("T6B2|24|折扣券", sale.goodsList[1].barcode + "|" + sale.payList[1].type + "|" + sale.payList[1].name);
-            Assert.Equal("6202|6102|6001", Row("select SKY||'|'||(select YYYID||'|'||DEPTID from XSJLT where SKTNO='T6S1') from XSJL where SKTNO='T6S1'"));
-            Assert.Equal("6001:6001:T6BM1|6002:6001:T6BM1", Row("select group_concat(SP_ID||':'||DEPTID||':'||BMDM order by INX separator '|') from XSJLC where SKTNO='T6S1'"));
+            Assert.Equal("6202|6102|6001", TestDb.Row("select SKY||'|'||(select YYYID||'|'||DEPTID from XSJLT where SKTNO='T6S1') from XSJL where SKTNO='T6S1'"));
+            Assert.Equal("6001:6001:T6BM1|6002:6001:T6BM1", TestDb.Row("select group_concat(SP_ID||':'||DEPTID||':'||BMDM order by INX separator '|') from XSJLC where SKTNO='T6S1'"));
 
             Assert.Null(Save(ticket(), "SOLVEVAN", out msg));
             Assert.Contains("此订单已保存", msg.msg);
@@ -308,9 +303,9 @@ namespace OrderService.Tests
             R_SaveOrder res = Save(ddly7, "JalroVia", out msg);
             Assert.Equal("T6E2", res.cashierNo);
             string where = " where ORDERNO='" + ddly7.orderNo + "'";
-            Assert.Equal("6203|6103|6001", Row("select SKY||'|'||(select YYYID||'|'||DEPTID from ORDER_YYY" + where + ") from POS_ORDER" + where));
+            Assert.Equal("6203|6103|6001", TestDb.Row("select SKY||'|'||(select YYYID||'|'||DEPTID from ORDER_YYY" + where + ") from POS_ORDER" + where));
             // the discount payment (type 24) is spread over the goods as preferential money
-            Assert.Equal("4.75|1.25", Row("select group_concat(YHJE order by INX separator '|') from ORDER_ITEM" + where));
+            Assert.Equal("4.75|1.25", TestDb.Row("select group_concat(YHJE order by INX separator '|') from ORDER_ITEM" + where));
         }
 
         [Fact]
@@ -330,13 +325,13 @@ namespace OrderService.Tests
             R_PosOrderInfo one = cancel(1);
             Assert.NotNull(Save(one, "JalroVia", out msg));
             string where = " where ORDERNO='" + one.orderNo + "'";
-            Assert.Equal("2|T6G0000|2", Row("select DJDSTATUS||'|'||DJDCLORDERNO||'|'||(select count(*) from ORDER_DJD_CLJL where CLORDERNO='" + one.orderNo + "') from POS_ORDER" + where));
+            Assert.Equal("2|T6G0000|2", TestDb.Row("select DJDSTATUS||'|'||DJDCLORDERNO||'|'||(select count(*) from ORDER_DJD_CLJL where CLORDERNO='" + one.orderNo + "') from POS_ORDER" + where));
 
             // the second cancel line finds the deposit already cancelled: nothing of the order stays
             R_PosOrderInfo two = cancel(2);
             Assert.Null(Save(two, "JalroVia", out msg));
             Assert.Contains("定金单状态更新异常", msg.msg);
-            Assert.Equal("0|0", Row("select count(*)||'|'||(select count(*) from ORDER_ITEM where ORDERNO='" + two.orderNo + "') from POS_ORDER where ORDERNO='" + two.orderNo + "'"));
+            Assert.Equal("0|0", TestDb.Row("select count(*)||'|'||(select count(*) from ORDER_ITEM where ORDERNO='" + two.orderNo + "') from POS_ORDER where ORDERNO='" + two.orderNo + "'"));
         }
 
         [Fact]
@@ -360,7 +355,7 @@ namespace OrderService.Tests
                 Assert.Null(Save(t, "JalroVia", out msg));
                 Assert.Contains(c.Key, msg.msg);
             }
-            Assert.Equal("0", Row("select count(*) from POS_ORDER where SKTNO='T6H1'"));
+            Assert.Equal("0", TestDb.Row("select count(*) from POS_ORDER where SKTNO='T6H1'"));
         }
     }
 }

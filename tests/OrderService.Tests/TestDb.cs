@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Configuration;
 using System.Data;
+using System.Linq;
 using CommonService.Utils.Db;
 using Xunit;
 
@@ -23,6 +24,12 @@ namespace OrderService.Tests
         public static DataTable Query(string sql)
         {
             return DbHelper.SelectAll(sql, new object());
+        }
+
+        /// <summary>Every row of the result, its cells and rows joined with "|".</summary>
+        public static string Row(string sql)
+        {
+            return string.Join("|", Query(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
         public static object Scalar(string sql)
