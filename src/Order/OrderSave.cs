@@ -187,7 +187,7 @@ namespace OrderService.Order
                     storeId =DbUtils.GetInt(dt.Rows[0]["FDBH"]).ToString();
                     blnHaveData = true;
                 }
-                else
+                if (blnHaveData && Convert.IsDBNull(dt.Rows[0]["FDBH"]))
                 {
                     // If BM has no FDBH for the code, the store is looked up again through the
                     // department's row in FDDEF.
@@ -354,15 +354,16 @@ namespace OrderService.Order
             try
             {
                 strBuilder.Length = 0;
-                // The whole queryString is bound as one parameter, so it is compared as a single
-                // value, not split into a list.
+                // The query runs once for each id of the comma-joined queryString.
                 strBuilder.Append("SELECT STATUS,SP_ID FROM SPXX WHERE SP_ID IN (:SP_ID) ");
-                params1 = new { SP_ID = queryString };
-                dt = DbHelper.SelectAll(strBuilder.ToString(), params1, storeId);
-                if (dt != null && dt.Rows.Count > 0)
+                foreach (string spId in queryString.Split(','))
                 {
-                    // Only the first returned row goes into the map.
-                    parameters.Add(DbUtils.GetInt(dt.Rows[0]["SP_ID"]), DbUtils.GetInt(dt.Rows[0]["STATUS"]));
+                    params1 = new { SP_ID = spId };
+                    dt = DbHelper.SelectAll(strBuilder.ToString(), params1, storeId);
+                    for (int i = 0; dt != null && i < dt.Rows.Count; i++)
+                    {
+                        parameters.Add(DbUtils.GetInt(dt.Rows[i]["SP_ID"]), DbUtils.GetInt(dt.Rows[i]["STATUS"]));
+                    }
                 }
             }
             catch (Exception ex)
@@ -431,7 +432,7 @@ namespace OrderService.Order
                 }
                 else if (!string.IsNullOrEmpty(queryStr1))
                 {
-                    strBuilder.Append(" SELECT SP_ID,SPCODE FROM SPXX WHERE BARCODE IN ( " + queryStr1);
+                    strBuilder.Append(" SELECT SP_ID,BARCODE SPCODE FROM SPXX WHERE BARCODE IN ( " + queryStr1);
                 }
                 // This removes the trailing comma of the chosen list. If no list was built, the
                 // builder is empty, this throws, and the method returns false.
@@ -442,8 +443,8 @@ namespace OrderService.Order
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        // The result is always keyed by SPCODE, even when the lookup was by id or
-                        // barcode. Two rows with the same SPCODE make the method return false.
+                        // The result is keyed by SPCODE, or by the barcode when the lookup was by
+                        // barcode. Two rows with the same key make the method return false.
                         parameters.Add(DbUtils.GetString(dt.Rows[i]["SPCODE"]), DbUtils.GetInt(dt.Rows[i]["SP_ID"]));
                     }
                 }

@@ -50,9 +50,11 @@ namespace OrderService.Proc
                     }
                 }
                 // Only goods with a positive id and no department yet are collected, and each id
-                // appears once. If every item already has a department, ParseToString2 gets an
-                // empty dictionary and Substring(0, -1) throws, so the catch returns the
-                // "查商品所在部门_BYSP_ID失败" error.
+                // appears once. If every item already has a department, there is nothing to fill.
+                if (spidParams.Count == 0)
+                {
+                    return true;
+                }
                 string spidStr = ParseToString2(spidParams);
 
                 //取POS商品部门
@@ -116,8 +118,11 @@ namespace OrderService.Proc
                     }
                 }
                 // Only lines that have a department id but no department code are collected. When
-                // every line already has a code, the empty dictionary makes ParseToString2 throw,
-                // and the method returns the "查商品所在部门_BY_DEPTID失败" error.
+                // every line already has a code, there is nothing to fill.
+                if (deptParams.Count == 0)
+                {
+                    return true;
+                }
                 string spidStr = ParseToString2(deptParams);
 
                 //取POS商品部门
@@ -421,10 +426,6 @@ namespace OrderService.Proc
                     {
                         for (int i = 0; i < goodsList.Count; i++)
                         {
-                            // result is reset for every line and every pair. Its final value
-                            // reflects only the last comparison made, which is the last goods line
-                            // against the last returned pair, not whether all lines were matched.
-                            result = false;
                             // A code that matches replaces the line's id with the id from the
                             // database.
                             if (goodsCode.Key.Equals(goodsList[i].code))
@@ -441,7 +442,6 @@ namespace OrderService.Proc
                     {
                         for (int i = 0; i < goodsList.Count; i++)
                         {
-                            result = false;
                             if (goodsBarCode.Key.Equals(goodsList[i].barcode))
                             {
                                 goodsList[i].id = goodsBarCode.Value;

@@ -429,10 +429,10 @@ namespace OrderService.Proc
                         SKTNO_TH = ticketInfo.cashierNo,
                         JLBH_TH = (int)ticketInfo.flowNo,
                         KPRQ = DateTime.Now,
-                        HSJE = tickPosOrderInfo.totalMoney,
+                        HSJE = CommonUtils.MoneyToDouble(tickPosOrderInfo.totalMoney),
                         SKTNO = ticketInfo.cashierNoOld,
                         JLBH = (int)ticketInfo.flowNoOld,
-                        JYJE = zddh
+                        JYJE = CommonUtils.MoneyToDouble(zddh)
                     };
 
                     result = DbHelper.InsertOrUpdateSql(posDB, sbSql.ToString(), prms, 0);

@@ -186,6 +186,64 @@ namespace OrderService.Tests
         }
 
         [Fact]
+        public void Goods_status_check_reads_the_status_of_every_goods_of_the_list()
+        {
+            TestDb.Exec("delete from SPXX where SP_ID between 3001 and 3999",
+                "insert into SPXX(SP_ID,STATUS) values(3001,0),(3002,2)");
+            MsgInfo msg;
+            Assert.False(OrderCommProc.CheckGoodsStatusList("301", Goods(3001, 3002), out msg));
+            Assert.Equal("商品[3002]状态为：[2]，不能销售", msg.msg);
+        }
+
+        [Fact]
+        public void Goods_info_check_matches_codes_whatever_their_order()
+        {
+            TestDb.Exec("delete from SPXX where SP_ID between 3001 and 3999",
+                "insert into SPXX(SP_ID,SPCODE) values(3001,'T3SPA'),(3002,'T3SPB')");
+            MsgInfo msg;
+            foreach (var codes in new[] { new[] { "T3SPA", "T3SPB" }, new[] { "T3SPB", "T3SPA" } })
+            {
+                var goods = Goods(0, 0);
+                goods[0].code = codes[0];
+                goods[1].code = codes[1];
+                Assert.True(OrderCommProc.CheckGoodsInfoList("301", goods, out msg));
+            }
+        }
+
+        [Fact]
+        public void Goods_info_check_gives_a_barcode_line_its_id()
+        {
+            TestDb.Exec("delete from SPXX where SP_ID between 3001 and 3999",
+                "insert into SPXX(SP_ID,SPCODE,BARCODE) values(3001,'T3SP1','T3BC1')");
+            MsgInfo msg;
+            var goods = Goods(0);
+            goods[0].barcode = "T3BC1";
+            Assert.True(OrderCommProc.CheckGoodsInfoList("301", goods, out msg));
+            Assert.Equal(3001, goods[0].id);
+        }
+
+        [Fact]
+        public void Department_lookups_with_nothing_to_fill_succeed()
+        {
+            MsgInfo msg;
+            var goods = new List<R_PosGoodsItemInfo> { new R_PosGoodsItemInfo { id = 3001, deptId = 3001, deptCode = "T3B1" } };
+            Assert.True(OrderCommProc.GetGoodsDeptIdList2("301", goods, out msg));
+            Assert.True(OrderCommProc.GetGoodsDeptIdList3("301", goods, out msg));
+            Assert.Null(msg);
+        }
+
+        [Fact]
+        public void GetStoreId_takes_the_store_from_FDDEF_when_BM_has_no_FDBH()
+        {
+            DeptRows();
+            TestDb.Exec("insert into BM(BMDM,DEPTID) values('T3B8',3008)", "delete from FDDEF where FDBH=832",
+                "insert into FDDEF(FDBH,DEPTID) values(832,3008)");
+            string storeId;
+            Assert.True(OrderSave.GetStoreId("T3B8", out storeId));
+            Assert.Equal("832", storeId);
+        }
+
+        [Fact]
         public void Payment_codes_store_and_till_checks()
         {
             TestDb.Exec("delete from SKFS where CODE in ('301','302')", "insert into SKFS(CODE,NAME) values('301','T3现金'),('302','T3卡')",

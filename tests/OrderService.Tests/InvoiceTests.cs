@@ -96,7 +96,7 @@ namespace OrderService.Tests
                     (string)call.Element(T + "kptype"), (string)call.Element(T + "saletaxnum"), (string)call.Element(T + "fpdm"), (string)call.Element(T + "fphm")));
                 // 113.00 x 300/326 = 103.99 with 13% tax 11.96; the exempt line 92.02 without tax.
                 Assert.Equal("-1,1,-103.99,-92.03,-11.96,0.13,;-1,2,-92.02,-92.02,-0,0,1", Lines(call, "num", "inx", "hsje", "bhsje", "se", "taxrate", "lslbs"));
-                Assert.Equal("30000.00/32600.00", TestDb.Scalar("select HSJE||'/'||JYJE from FPJL_XDTH where SKTNO='T901' and SKTNO_TH='T901R' and JLBH_TH=7"));
+                Assert.Equal("300.00/326.00", TestDb.Scalar("select HSJE||'/'||JYJE from FPJL_XDTH where SKTNO='T901' and SKTNO_TH='T901R' and JLBH_TH=7"));
             }
         }
         [Fact]
