@@ -117,7 +117,7 @@ namespace OrderService.Order
             catch (Exception ex)
             {
                 LogHelper.Error("订单" + orderNo + "会员查找异常！", ex);
-                return vipCard;
+                return null;
             }
             return vipCard;
         }

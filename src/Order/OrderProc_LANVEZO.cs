@@ -838,6 +838,7 @@ namespace OrderService.Order
                             if (ticketInfo.flowNo <= 0)
                             {
                                 msgInfo = ErrorMsg.E2001("记录编号获取失败！");
+                                return false;
                             }
                         }
                     }
@@ -1261,7 +1262,7 @@ namespace OrderService.Order
 
                             // A confirmed return clears its pending billing-cancel record for this
                             // cashier and flow number.
-                            if (ticketInfo.totalMoney < 0)
+                            if (blError && ticketInfo.totalMoney < 0)
                             {
                                 CrmDeal.DeleteCancel(null, ticketInfo.cashierNo,
                                     Convert.ToInt32(CrmCancelType.BillingCancel), ticketInfo.flowNo);

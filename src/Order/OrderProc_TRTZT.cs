@@ -120,13 +120,19 @@ namespace OrderService.Order
                     reqObj = new List<P_Innner_Request>();
                     for (int i = 0; i < dtObj.Rows.Count; i++)
                     {
-                        // A row whose decompressed text is empty is skipped. A bad Base64 or
-                        // deflate payload throws, which ends the whole read and returns the rows
-                        // gathered so far.
-                        string reqDic = Decompress(DbUtils.GetString(dtObj.Rows[i]["REQSTR"]));
-                        if (string.IsNullOrEmpty(reqDic)) { continue; }
-                        P_Innner_Request odSlout = JsonHelper.FromJson<P_Innner_Request>(reqDic);
-                        reqObj.Add(odSlout);
+                        // A row whose decompressed text is empty is skipped. A row whose payload
+                        // cannot be decoded is logged and skipped, so the rows after it are read.
+                        try
+                        {
+                            string reqDic = Decompress(DbUtils.GetString(dtObj.Rows[i]["REQSTR"]));
+                            if (string.IsNullOrEmpty(reqDic)) { continue; }
+                            P_Innner_Request odSlout = JsonHelper.FromJson<P_Innner_Request>(reqDic);
+                            reqObj.Add(odSlout);
+                        }
+                        catch (Exception ex)
+                        {
+                            LogHelper.Error("积分上传TRT记录解析失败！", ex);
+                        }
                     }
                 }
             }

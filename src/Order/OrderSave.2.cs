@@ -196,7 +196,7 @@ namespace OrderService.Order
                         YE = CommonUtils.MoneyToDouble(ticketInfo.totalMoney),
                         XSRQ_JZ = lrsj.Date.ToString("yyyyMMdd"),
                         HYID = ticketInfo.vipid,
-                        DJLX = 1,//订单类型，1:unipos销售 2:ipos 销售 3:unipos 商品定 4:ipos的商品定
+                        DJLX = 2,//订单类型，1:unipos销售 2:ipos 销售 3:unipos 商品定 4:ipos的商品定
                         param3 = param3//提单号，如果有，则写入此字段
                     };
                     if (DbHelper.InsertOrUpdateSql(_dataProvider, sqlXml.ToString(), sqlParms) != 1) { result = false; }

@@ -98,9 +98,7 @@ namespace OrderService.Order
             {
                 LogHelper.Error("CheckOldOrder异常！", ex);
                 msgInfo = ErrorMsg.E2001("原交易[" + ticketInfo.oldOrderNo + "]检查异常!");
-                // After an exception, blnSuccess may already be true from an earlier step. In that
-                // case the caller gets true together with an error message.
-                return blnSuccess;
+                return false;
 
             }
             return blnSuccess;

@@ -320,10 +320,9 @@ namespace OrderService.Proc
                 if(dtGoodsInfo != null && dtGoodsInfo.Rows.Count >0 )
                 {
                     int cnt = DbUtils.GetInt(dtGoodsInfo.Rows[0]["CNT"]);
-                    // The count of matching SKFS rows must equal the number of payment lines. If
-                    // the same code is sent twice, the IN list matches it only once, so the count
-                    // falls short and the check fails.
-                    if(cnt != payList.Count)
+                    // The count of matching SKFS rows must equal the number of distinct payment
+                    // codes, since the IN list matches a code sent on two lines only once.
+                    if(cnt != payList.Select(p => p.id).Distinct().Count())
                     {
                         bSkfs = false;
                     }
@@ -418,8 +417,7 @@ namespace OrderService.Proc
                 //查询商品id
                 OrderSave.GetGoodsInfoList(fdbh, parentGoodsIds, goodsCodes, goodsBarcodes, out goodsCodeList);
 
-                // When the lookup was by id, both goodsCodes and goodsBarcodes are empty, so the
-                // final else branch always returns false.
+                // A lookup by id succeeds when it found any of the ids.
                 if (!String.IsNullOrEmpty(goodsCodes))
                 {
                     foreach (KeyValuePair<string, int> goodsCode in goodsCodeList)
@@ -452,7 +450,7 @@ namespace OrderService.Proc
                 }
                 else
                 {
-                    result = false;
+                    result = goodsCodeList.Count > 0;
                 }
             }
             catch (Exception ex)
@@ -725,6 +723,7 @@ namespace OrderService.Proc
                 //异常捕获
                 LogHelper.Info("Update_Order_Status", "", ex.ToString(), "");
                 //返回异常
+                msgInfo = ErrorMsg.E1002("修改订单状态", "", ex, "");
                 return false;
             }
 

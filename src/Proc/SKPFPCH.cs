@@ -204,7 +204,7 @@ namespace OrderService.Proc
                         }
                         else
                         {
-                            g.ythcount = 0;
+                            g.xxsl = 0;
                         }
 
                         tickPosOrderInfo.goodsList.Add(g);
@@ -406,7 +406,7 @@ namespace OrderService.Proc
                 }
                 else
                 {
-                    hasInput = true;
+                    hasInput = false;
                     LogHelper.Info("开票记录查询失败！", "");
                     bResult = false;
                 }
@@ -656,8 +656,7 @@ namespace OrderService.Proc
 
                 string fpopinfo = "";
                 string hm = "";
-                // "2" is passed as the return flag, per the comment's own code list.
-                string tt = "2";//退货标志为1，不退货为2
+                string tt = "1";//退货标志为1，不退货为2
 
                 //汇总发票价税金额
                 int invojeHsAll = 0;
@@ -674,9 +673,15 @@ namespace OrderService.Proc
                     invojeSeAll += Math.Abs(CommonUtils.StringToMoney(goodsList[i].tax));
                 }
 
+                // A failed lookup above stops the reversal before the service is called.
+                if (!bResult)
+                {
+                    return false;
+                }
                 try
                 {
                     SKPDZFP.WebService1SoapClient proxy = null;
+                    int colseresult;
                 
                     // Request serial: the old cashier number left-padded to 6 with 'A', then the
                     // old flow number left-padded to 10 with '0'. Example: cashier "12", flow 345
@@ -694,19 +699,19 @@ namespace OrderService.Proc
                         proxy = new SKPDZFP.WebService1SoapClient("WebService1Soap", bzy);
                         LogHelper.Info("dzfpCanclePay调用发票接口URL：", bzy, ticketInfo.orderNo);
                         
-                        int colseresult = proxy.CancelPay(CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), bzy, bzz, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
+                        colseresult = proxy.CancelPay(CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), bzy, bzz, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
                     }
                     else
                     {
                         proxy = new SKPDZFP.WebService1SoapClient("WebService1Soap", qdURL);
                         LogHelper.Info("dzfpCanclePay调用全电发票接口URL：", qdURL, ticketInfo.orderNo);
 
-                        int colseresult = proxy.CancelPay_SKP(fpqqlsh, bj_nbg, CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), bzy, bzz, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
+                        colseresult = proxy.CancelPay_SKP(fpqqlsh, bj_nbg, CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), bzy, bzz, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
                         LogHelper.Info("dzfpCanclePay调用全电发票接口返回：", colseresult.ToString(), ticketInfo.orderNo);
                     }
 
-                    // Once either service call returns, the method returns true.
-                    return true;
+                    // The service answers 0 when it accepted the reversal.
+                    return colseresult == 0;
                 }
                 catch (Exception ex)
                 {
@@ -718,8 +723,7 @@ namespace OrderService.Proc
             catch (Exception ex)
             {
                 LogHelper.Error("dzfpCanclePay异常！", ex);
-                // Outside the service call, any exception falls through to bResult. Failed lookups
-                // earlier only set bResult to false; the method keeps going with default values.
+                // Outside the service call, any exception falls through to bResult.
                 bResult = false;
             }
 

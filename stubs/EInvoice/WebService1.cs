@@ -20,8 +20,8 @@ namespace EInvoice
     /// </summary>
     public class WebService1 : IDisposable
     {
-        /// <summary>kptype of a red (reversing) invoice.</summary>
-        public const string RedInvoiceKind = "2";
+        /// <summary>kptype of a red (reversing) invoice, the one for returned goods; "2" is a normal issue.</summary>
+        public const string RedInvoiceKind = "1";
 
         private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         private static readonly XNamespace Tns = "http://tempuri.org/";

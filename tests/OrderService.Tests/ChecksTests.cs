@@ -183,6 +183,9 @@ namespace OrderService.Tests
             goods = Goods(0);
             goods[0].code = "T3SP9";
             Assert.False(OrderCommProc.CheckGoodsInfoList("301", goods, out msg));
+            // A line identified only by its id is looked up by id.
+            Assert.True(OrderCommProc.CheckGoodsInfoList("301", Goods(3001), out msg));
+            Assert.False(OrderCommProc.CheckGoodsInfoList("301", Goods(3999), out msg));
         }
 
         [Fact]
@@ -251,6 +254,7 @@ namespace OrderService.Tests
                 "delete from SKT where SKTNO='T305'", "insert into SKT(SKTNO) values('T305')");
             Func<string[], List<R_PosOrderPayItemInfo>> pays = ids => new List<string>(ids).ConvertAll(id => new R_PosOrderPayItemInfo { id = id });
             Assert.True(OrderCommProc.CheckSkfs("301", pays(new[] { "301", "302" })));
+            Assert.True(OrderCommProc.CheckSkfs("301", pays(new[] { "301", "301" })));
             Assert.False(OrderCommProc.CheckSkfs("301", pays(new[] { "301", "399" })));
             Assert.False(OrderCommProc.CheckSkfs("301", pays(new[] { "301", "30A" })));
 

@@ -86,7 +86,7 @@ namespace OrderService.Tests
             {
                 TestDb.SetSetting("PROJECTCODE", "");
             }
-            Assert.Equal("CR2|-300.00|-300.00|20240501|55|1", TestDb.Row("select LBDM,DJJE,YE,XSRQ_JZ,HYID,DJLX from SKTDJD where JLBH='T5015'"));
+            Assert.Equal("CR2|-300.00|-300.00|20240501|55|2", TestDb.Row("select LBDM,DJJE,YE,XSRQ_JZ,HYID,DJLX from SKTDJD where JLBH='T5015'"));
 
             // A failing payment part rolls back the deposit and goods rows already written.
             R_PosOrderInfo broken = Ticket(8, 1, "T5D8", "", 30000, Djd(0));

@@ -91,12 +91,15 @@ namespace OrderService.Tests
                     new R_PosGoodsItemInfo { id = 9002, inx_old = 2, tickInx_old = 1, count = 1, amount = 10000 }), out msgInfo));
 
                 XElement call = service.Accepted["AAT9010000000001"];
-                Assert.Equal("CancelPay|-196.01|-184.05|-11.96|2|T9SH|T9DM|T9HM", string.Join("|", call.Name.LocalName,
+                Assert.Equal("CancelPay|-196.01|-184.05|-11.96|1|T9SH|T9DM|T9HM", string.Join("|", call.Name.LocalName,
                     (string)call.Element(T + "hsje"), (string)call.Element(T + "bhsje"), (string)call.Element(T + "se"),
                     (string)call.Element(T + "kptype"), (string)call.Element(T + "saletaxnum"), (string)call.Element(T + "fpdm"), (string)call.Element(T + "fphm")));
                 // 113.00 x 300/326 = 103.99 with 13% tax 11.96; the exempt line 92.02 without tax.
                 Assert.Equal("-1,1,-103.99,-92.03,-11.96,0.13,;-1,2,-92.02,-92.02,-0,0,1", Lines(call, "num", "inx", "hsje", "bhsje", "se", "taxrate", "lslbs"));
                 Assert.Equal("300.00/326.00", TestDb.Scalar("select HSJE||'/'||JYJE from FPJL_XDTH where SKTNO='T901' and SKTNO_TH='T901R' and JLBH_TH=7"));
+
+                // The service refuses the same reversal again, and the call says so.
+                Assert.False(SKPFPCH.dzfpCanclePay(Return("T901", new R_PosGoodsItemInfo { id = 9001, inx_old = 1, tickInx_old = 1, count = 1, amount = 11300 }), out msgInfo));
             }
         }
         [Fact]
@@ -143,6 +146,20 @@ namespace OrderService.Tests
                 MsgInfo msgInfo;
                 Assert.True(SKPFPCH.dzfpCanclePay(Return("T904", new R_PosGoodsItemInfo { id = 9001, inx_old = 1, tickInx_old = 2, count = 1, amount = 11300 }), out msgInfo));
                 Assert.Equal("-112.99,-99.99,-13,113", Lines(service.Accepted["AAT9040000000001"], "hsje", "bhsje", "se", "price"));
+            }
+        }
+
+        [Fact]
+        public void Sale_without_invoice_record_is_not_reversed()
+        {
+            using (var service = new WebService1())
+            {
+                Sale("T906", false, "0,0,''", service.Url, "", new[] { "1,1,9001,1,113" }, "'901',113");
+                TestDb.Exec("delete from FPJL where SKTNO='T906'");
+                MsgInfo msgInfo;
+                Assert.False(SKPFPCH.dzfpCanclePay(Return("T906", new R_PosGoodsItemInfo { id = 9001, inx_old = 1, count = 1, amount = 11300 }), out msgInfo));
+                Assert.Empty(service.Accepted);
+                Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from FPJL_XDTH where SKTNO='T906'")));
             }
         }
 

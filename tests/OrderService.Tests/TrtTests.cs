@@ -86,18 +86,18 @@ namespace OrderService.Tests
         }
 
         [Fact]
-        public void Broken_payload_ends_the_read_with_the_rows_read_before_it()
+        public void Broken_payload_is_skipped_and_the_rows_after_it_are_sent()
         {
             TestDb.Exec("delete from POS_DDHL_TRT", QueueRow("T1003", 1, 0), QueueRow("T1003", 2, 5, "not*base64"), QueueRow("T1003", 3, 6));
 
             MsgInfo msgInfo;
-            Assert.Single(OrderProc_TRTZT.QueryPos_DDHL_TRT(out msgInfo));
-            Assert.Equal(1002, msgInfo.code);
+            Assert.Equal(2, OrderProc_TRTZT.QueryPos_DDHL_TRT(out msgInfo).Count);
+            Assert.Null(msgInfo);
 
             Assert.True(OrderProc_TRTZT.BackgroundThreadPostOrderToTRT());
             Assert.Equal("1|1", Row("T1003", 1)["STATUS"] + "|" + Row("T1003", 1)["FSCS"]);
             Assert.Equal("0|5", Row("T1003", 2)["STATUS"] + "|" + Row("T1003", 2)["FSCS"]);
-            Assert.Equal("0|6", Row("T1003", 3)["STATUS"] + "|" + Row("T1003", 3)["FSCS"]);
+            Assert.Equal("1|7", Row("T1003", 3)["STATUS"] + "|" + Row("T1003", 3)["FSCS"]);
         }
     }
 }
