@@ -417,7 +417,6 @@ namespace OrderService.Proc
                 //查询商品id
                 OrderSave.GetGoodsInfoList(fdbh, parentGoodsIds, goodsCodes, goodsBarcodes, out goodsCodeList);
 
-                // A lookup by id succeeds when it found any of the ids.
                 if (!String.IsNullOrEmpty(goodsCodes))
                 {
                     foreach (KeyValuePair<string, int> goodsCode in goodsCodeList)
@@ -450,6 +449,7 @@ namespace OrderService.Proc
                 }
                 else
                 {
+                    // A lookup by id succeeds when it found any of the ids.
                     result = goodsCodeList.Count > 0;
                 }
             }
