@@ -40,7 +40,6 @@ namespace OrderService.Order
             {
                 StringBuilder sqlXml = new StringBuilder();
                 var sqlParms = new object();
-                DataTable dtXml = new DataTable();
 
                 //销售定金单 身份：R2
                 //退货定金单 身份：CR2
@@ -124,7 +123,7 @@ namespace OrderService.Order
                             {
                                 ORDERNO = ticketInfo.oldOrderNo,
                                 STATUS = 1,
-                                FH_CLSJ = Convert.ToDateTime(DateTime.Now),
+                                FH_CLSJ = DateTime.Now,
                                 FH_SKT = ticketInfo.cashierNo,
                                 FH_SKY = ticketInfo.personID,
                                 FH_JZRQ = ticketInfo.jzrq,
@@ -211,7 +210,7 @@ namespace OrderService.Order
                     {
                         ORDERNO = ticketInfo.oldOrderNo,
                         STATUS = 1,
-                        FH_CLSJ = Convert.ToDateTime(DateTime.Now),
+                        FH_CLSJ = DateTime.Now,
                         FH_SKT = ticketInfo.cashierNo,
                         FH_SKY = ticketInfo.personID,
                         FH_JZRQ = ticketInfo.jzrq,
@@ -242,7 +241,6 @@ namespace OrderService.Order
             {
                 StringBuilder sqlXml = new StringBuilder();
                 var sqlParms = new object();
-                DataTable dtXml = new DataTable();
 
 
                 // One SKTDJD_SP row is written for each goods line, keyed by the shared deposit
@@ -287,7 +285,6 @@ namespace OrderService.Order
             {
                 StringBuilder sqlXml = new StringBuilder();
                 var sqlParms = new object();
-                DataTable dtXml = new DataTable();
 
                 // One SKTDJD_SK row is written for each payment line. The remaining balance YE
                 // starts equal to the amount paid.
@@ -737,8 +734,7 @@ namespace OrderService.Order
         public static DateTime getJZRQByRCL()
         {
             // Falls back to today when RCL has no rows.
-            DateTime JZRQ_DateTime = System.DateTime.Now;
-            DateTime RCL_DateTime = JZRQ_DateTime.Date;
+            DateTime RCL_DateTime = DateTime.Now.Date;
             StringBuilder sqlXml = new StringBuilder();
             var sqlParms = new object();
             try
@@ -753,14 +749,12 @@ namespace OrderService.Order
                     // Example: a maximum RQ of 2nd of a month gives the 3rd.
                     RCL_DateTime = RCL_DateTime.AddDays(1);//加1
                 }
-                DateTime dt = RCL_DateTime;
                 // A computed day earlier than today is replaced by today, so the result is never
                 // before the current date. A later day is kept, which lets sales be booked ahead
                 // of the calendar.
-                if (DateTime.Compare(dt, DateTime.Now.Date) < 0)
+                if (DateTime.Compare(RCL_DateTime, DateTime.Now.Date) < 0)
                 {
-                    JZRQ_DateTime = System.DateTime.Now;
-                    RCL_DateTime = JZRQ_DateTime.Date;
+                    RCL_DateTime = DateTime.Now.Date;
                 }
                 LogHelper.Info("", "getJZRQByRCL", "jzrq=" + RCL_DateTime, "");
             }
@@ -769,8 +763,7 @@ namespace OrderService.Order
                 LogHelper.Error("订单查找记账日期异常！", ex);
                 // On a query failure, RCL_DateTime still holds today's date or a value already
                 // derived from RCL, so a date is always returned instead of an exception.
-                JZRQ_DateTime = RCL_DateTime;
-                return JZRQ_DateTime;
+                return RCL_DateTime;
             }
             return RCL_DateTime;
         }
