@@ -109,7 +109,7 @@ namespace OrderService.Order
         /// <returns></returns>
         public static string GetOrderNo(string storeId,string storeIdVirtual, string sktno, long jlbh, out MsgInfo msgInfo)
         {
-            string oderNo = "";
+            string orderNo = "";
             // jlbh is a long, so its string is never empty. The result therefore always comes from
             // the first format below, built from jlbh.
             string cash_pp = jlbh.ToString();
@@ -143,13 +143,13 @@ namespace OrderService.Order
                     // yyMMdd + "1234567". For jlbh 42, the tail is "000042". Two receipt numbers
                     // that agree in their last 6 digits on the same day produce the same order
                     // number.
-                    oderNo = storeId.ToString().PadLeft(2, '0') + DateTime.Now.ToString("yyMMdd") + "1" + cash_pp.ToString().PadLeft(6, '0');
+                    orderNo = storeId.PadLeft(2, '0') + DateTime.Now.ToString("yyMMdd") + "1" + cash_pp.PadLeft(6, '0');
                 }
                 else
                 {
                     // This is the fallback format, used when no serial is available. It is "1",
                     // the 2-digit store id, then a timestamp down to milliseconds.
-                    oderNo = "1" + storeId.ToString().PadLeft(2, '0') + DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                    orderNo = "1" + storeId.PadLeft(2, '0') + DateTime.Now.ToString("yyyyMMddHHmmssfff");
                 }
             }
             catch (Exception)
@@ -158,7 +158,7 @@ namespace OrderService.Order
                 // treat "" as failure.
                 return "";
             }
-            return oderNo;
+            return orderNo;
         }
         /// <summary>
         /// 根据BMDM获取店铺ID
@@ -383,9 +383,9 @@ namespace OrderService.Order
             StringBuilder strBuilder = new StringBuilder();
             object params1 = new object();
             DataTable dt = null;
-            string queryStr = null;
-            string queryStr1 = null;
-            string queryStr2 = null;
+            string codeList = null;
+            string barcodeList = null;
+            string idList = null;
             try
             {
                 strBuilder.Length = 0;
@@ -394,43 +394,43 @@ namespace OrderService.Order
                 if (!string.IsNullOrEmpty(queryStringId))
                 {
                     string[] strs = queryStringId.Split(',');
-                    foreach (string queryStrId in strs)
+                    foreach (string id in strs)
                     {
                         long goodsId;
                         // Ids that do not parse as a long are skipped.
-                        if (long.TryParse(queryStrId.Trim(), out goodsId))
+                        if (long.TryParse(id.Trim(), out goodsId))
                         {
-                            queryStr2 = queryStr2 + goodsId + ",";
+                            idList = idList + goodsId + ",";
                         }
                     }
                 }
                 else if (!string.IsNullOrEmpty(queryString))
                 {
                     string[] strs = queryString.Split(',');
-                    foreach (string queryStr3 in strs)
+                    foreach (string code in strs)
                     {
-                        queryStr = queryStr + "'" + queryStr3.Replace("'", "''") + "',";
+                        codeList = codeList + "'" + code.Replace("'", "''") + "',";
                     }
                 }
                 else if (!string.IsNullOrEmpty(queryStringBarcode))
                 {
                     string[] strs = queryStringBarcode.Split(',');
-                    foreach (string queryStr4 in strs)
+                    foreach (string barcode in strs)
                     {
-                        queryStr1 = queryStr1 + "'" + queryStr4.Replace("'", "''") + "',";
+                        barcodeList = barcodeList + "'" + barcode.Replace("'", "''") + "',";
                     }
                 }
-                if (!string.IsNullOrEmpty(queryStr2))
+                if (!string.IsNullOrEmpty(idList))
                 {
-                    strBuilder.Append(" SELECT SP_ID,SPCODE FROM SPXX WHERE SP_ID IN ( " + queryStr2);
+                    strBuilder.Append(" SELECT SP_ID,SPCODE FROM SPXX WHERE SP_ID IN ( " + idList);
                 }
-                else if (!string.IsNullOrEmpty(queryStr))
+                else if (!string.IsNullOrEmpty(codeList))
                 {
-                    strBuilder.Append(" SELECT SP_ID,SPCODE FROM SPXX WHERE SPCODE IN ( " + queryStr);
+                    strBuilder.Append(" SELECT SP_ID,SPCODE FROM SPXX WHERE SPCODE IN ( " + codeList);
                 }
-                else if (!string.IsNullOrEmpty(queryStr1))
+                else if (!string.IsNullOrEmpty(barcodeList))
                 {
-                    strBuilder.Append(" SELECT SP_ID,BARCODE SPCODE FROM SPXX WHERE BARCODE IN ( " + queryStr1);
+                    strBuilder.Append(" SELECT SP_ID,BARCODE SPCODE FROM SPXX WHERE BARCODE IN ( " + barcodeList);
                 }
                 // This removes the trailing comma of the chosen list. If no list was built, the
                 // builder is empty, this throws, and the method returns false.
@@ -645,8 +645,8 @@ namespace OrderService.Order
             long pos_order_jlbh = 0;
             long sktpos_order_jlbh = 0;
             long xsjl_jlbh = 0;
-            long pos_order_jlbh1 = 0;
-            long sktpos_order_jlbh1 = 0;
+            long sktxsjl_jlbh = 0;
+            long max_jlbh = 0;
 
             StringBuilder strBuilder = new StringBuilder();
             object parameters = new object();
@@ -672,9 +672,9 @@ namespace OrderService.Order
                 // query fails, the method returns 0, which callers must not use as a number.
                 LogHelper.Info("", "GetPOS_ORDER", ex.Message ?? "", "");
             }
-            // The four results are folded one by one into sktpos_order_jlbh1 with Math.Max, so the
+            // The four results are folded one by one into max_jlbh with Math.Max, so the
             // order of the queries does not change the result.
-            sktpos_order_jlbh1 = Math.Max(pos_order_jlbh, sktpos_order_jlbh1);     //得到最大值
+            max_jlbh = Math.Max(pos_order_jlbh, max_jlbh);     //得到最大值
 
             try
             {
@@ -692,10 +692,9 @@ namespace OrderService.Order
             {
                 LogHelper.Info("", "GetSKTPOS_ORDER", ex.Message ?? "", "");
             }
-            sktpos_order_jlbh1 = Math.Max(sktpos_order_jlbh, sktpos_order_jlbh1);     //得到最大值
+            max_jlbh = Math.Max(sktpos_order_jlbh, max_jlbh);     //得到最大值
             try
             {
-                sktpos_order_jlbh1 = Math.Max(pos_order_jlbh, sktpos_order_jlbh1);     //得到最大值
                 strBuilder.Length = 0;
                 strBuilder.Append("select " + DbUtils.GetNvl("NVL(MAX(JLBH),0)+1") + " JLBH ");
                 strBuilder.Append(" from XSJL where SKTNO =:SKTNO");
@@ -710,7 +709,7 @@ namespace OrderService.Order
             {
                 LogHelper.Info("", "GetXSJL", ex.Message ?? "", "");
             }
-            sktpos_order_jlbh1 = Math.Max(xsjl_jlbh, sktpos_order_jlbh1);     //得到最大值
+            max_jlbh = Math.Max(xsjl_jlbh, max_jlbh);     //得到最大值
             try
             {
                 strBuilder.Length = 0;
@@ -720,15 +719,15 @@ namespace OrderService.Order
                 dt = DbHelper.SelectAll(strBuilder.ToString(), parameters, storeId.ToString());
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    pos_order_jlbh1 = DbUtils.GetInt64(dt.Rows[0]["JLBH"]);
+                    sktxsjl_jlbh = DbUtils.GetInt64(dt.Rows[0]["JLBH"]);
                 }
             }
             catch (Exception ex)
             {
                 LogHelper.Info("", "GetSKTXSJL", ex.Message ?? "", "");
             }
-            sktpos_order_jlbh1 = Math.Max(pos_order_jlbh1, sktpos_order_jlbh1);     //得到最大值
-            return sktpos_order_jlbh1;
+            max_jlbh = Math.Max(sktxsjl_jlbh, max_jlbh);     //得到最大值
+            return max_jlbh;
         }
         /// <summary>
         /// 获取原订单的收款机和流水编号
@@ -1015,7 +1014,6 @@ namespace OrderService.Order
                 zkl = payPreferential * 1.0 / payTotal;
 
             int prePrice = 0;
-            int subprice = 0;
             int temp = 0;
             // Every item except the last gets a rounded share of its own net amount (amount minus
             // its existing preferentialAmount). The last item gets whatever is left, so the shares

@@ -34,7 +34,6 @@ namespace OrderService.Proc
             msgInfo = null;
             try
             {
-                bool result = false;
                 Dictionary<int, int> goodsDeptList = new Dictionary<int, int>();
                 Dictionary<int, int> spidParams = new Dictionary<int, int>();
 
@@ -55,7 +54,7 @@ namespace OrderService.Proc
                 {
                     return true;
                 }
-                string spidStr = ParseToString2(spidParams);
+                string spidStr = ParseToString(spidParams);
 
                 //取POS商品部门
                 OrderSave.GetDeptIdListBySpid(fdbh, spidStr, out goodsDeptList);
@@ -102,7 +101,6 @@ namespace OrderService.Proc
             msgInfo = null;
             try
             {
-                bool result = false;
                 Dictionary<int, string> deptLocationCodeList = new Dictionary<int, string>();
                 Dictionary<int, int> deptParams = new Dictionary<int, int>();
 
@@ -123,10 +121,10 @@ namespace OrderService.Proc
                 {
                     return true;
                 }
-                string spidStr = ParseToString2(deptParams);
+                string deptIdStr = ParseToString(deptParams);
 
                 //取POS商品部门
-                OrderSave.GetDeptCodeList(fdbh, spidStr, out deptLocationCodeList);
+                OrderSave.GetDeptCodeList(fdbh, deptIdStr, out deptLocationCodeList);
                 // An empty lookup fails the whole call. A partial lookup succeeds, and lines whose
                 // department was not returned keep an empty deptCode.
                 if (deptLocationCodeList.Count > 0)
@@ -146,7 +144,7 @@ namespace OrderService.Proc
                 }
                 else
                 {
-                    msgInfo = ErrorMsg.E2001("未找到商品部门:[" + spidStr + "]");
+                    msgInfo = ErrorMsg.E2001("未找到商品部门:[" + deptIdStr + "]");
                     return false;
                 }
             }
@@ -163,7 +161,7 @@ namespace OrderService.Proc
         /// </summary>
         /// <param name="parameters">字典(key=序号,value=商品代码)</param>
         /// <returns>"1138,1189,1444"</returns>
-        private static string ParseToString2(Dictionary<int, int> parameters)
+        private static string ParseToString(Dictionary<int, int> parameters)
         {
             // Values of zero or less are skipped. Each kept value is followed by a comma, so
             // {1:1138, 2:1189} becomes "1138,1189," and then "1138,1189".
@@ -178,8 +176,7 @@ namespace OrderService.Proc
                 }
             }
             // 去掉最后一个,
-            String rstStr = itemIds.ToString().Substring(0, itemIds.Length - 1);
-            return rstStr;
+            return itemIds.ToString().Substring(0, itemIds.Length - 1);
         }
 
         /// <summary>
@@ -213,7 +210,6 @@ namespace OrderService.Proc
             msgInfo = null;
             try
             {
-                bool result = false;
                 Dictionary<int, int> goodsStatusList = new Dictionary<int, int>();
                 Dictionary<string, string> spidParams = new Dictionary<string, string>();
 
@@ -314,12 +310,12 @@ namespace OrderService.Proc
                     payId = payMethod
                 };
                 // 查表 smg_skfs 
-                DataTable dtGoodsInfo = DbHelper.SelectAll(sbSql.ToString(), sqlParam,storeId);
+                DataTable dtSkfs = DbHelper.SelectAll(sbSql.ToString(), sqlParam,storeId);
                 // If the query returns no table or no rows, bSkfs stays false. An empty payList
                 // produces "IN ()", which is expected to throw, and the catch then returns false.
-                if(dtGoodsInfo != null && dtGoodsInfo.Rows.Count >0 )
+                if(dtSkfs != null && dtSkfs.Rows.Count >0 )
                 {
-                    int cnt = DbUtils.GetInt(dtGoodsInfo.Rows[0]["CNT"]);
+                    int cnt = DbUtils.GetInt(dtSkfs.Rows[0]["CNT"]);
                     // The count of matching SKFS rows must equal the number of distinct payment
                     // codes, since the IN list matches a code sent on two lines only once.
                     if(cnt != payList.Select(p => p.id).Distinct().Count())
@@ -392,13 +388,13 @@ namespace OrderService.Proc
 
                 string goodsCodes = "";
                 string goodsBarcodes = "";
-                string parentGoodsIds = "";
+                string goodsIds = "";
                 // Only one kind of key is queried. Ids win over codes, and codes win over
                 // barcodes. A list that mixes kinds therefore looks up only the highest-priority
                 // kind, and the other lines are not resolved.
                 if (spidParams.Count > 0)
                 {
-                    parentGoodsIds = ParseToString(spidParams);
+                    goodsIds = ParseToString(spidParams);
                 }
                 else if (codeParams.Count > 0)
                 {
@@ -415,7 +411,7 @@ namespace OrderService.Proc
                 }
 
                 //查询商品id
-                OrderSave.GetGoodsInfoList(fdbh, parentGoodsIds, goodsCodes, goodsBarcodes, out goodsCodeList);
+                OrderSave.GetGoodsInfoList(fdbh, goodsIds, goodsCodes, goodsBarcodes, out goodsCodeList);
 
                 if (!String.IsNullOrEmpty(goodsCodes))
                 {
@@ -1122,7 +1118,7 @@ namespace OrderService.Proc
                 // Convert.ToDateTime with this format info fails for any leaveDate it cannot read,
                 // and that is reported as an invalid leave time.
                 dtformat.ShortDatePattern = "yyyy-MM-dd hh:mm:ss";
-                DateTime curtim = Convert.ToDateTime(paramInfo.leaveDate, dtformat);
+                Convert.ToDateTime(paramInfo.leaveDate, dtformat);
             }
             catch
             {
