@@ -63,8 +63,8 @@ namespace OrderService.Order
                 DataTable dtTmp = DbHelper.SelectAll(sbSql.ToString(), selectParameters);
                 if (dtTmp != null && dtTmp.Rows.Count > 0)
                 {
-                    int temp = DbUtils.GetInt(dtTmp.Rows[0]["SL"]);
-                    if (temp == 0)
+                    int count = DbUtils.GetInt(dtTmp.Rows[0]["SL"]);
+                    if (count == 0)
                     {
                         //不存在5支付的核算方式
                         return true;
@@ -142,12 +142,12 @@ namespace OrderService.Order
                         ORDERSTATUS = 1
 
                     };
-                    int re = DbHelper.InsertOrUpdateSql(_dataProvider, sbSql.ToString(), selectParameters);
+                    int affectedRows = DbHelper.InsertOrUpdateSql(_dataProvider, sbSql.ToString(), selectParameters);
                     // A count other than 1 (0, or several rows) counts as failure. The count goes
                     // into the info log.
-                    if (re != 1)
+                    if (affectedRows != 1)
                     {
-                        LogHelper.Info("SaveORDER_PAY_Coupon保存失败!" + re, "");
+                        LogHelper.Info("SaveORDER_PAY_Coupon保存失败!" + affectedRows, "");
 
                         return false;
                     }
@@ -176,7 +176,7 @@ namespace OrderService.Order
             msgInfo = null;
             string errInfo = "";
             string hiscrmlog = "";
-            string orderno = "";
+            string nextSeqValue = "";
             int serverBillId = 0;
             bool bln = false;
 
@@ -206,15 +206,15 @@ namespace OrderService.Order
 
                     if (ticketInfo.goodsList != null)
                     {
-                        foreach (R_PosGoodsItemInfo itme in ticketInfo.goodsList)
+                        foreach (R_PosGoodsItemInfo goodsItem in ticketInfo.goodsList)
                         {
-                            itme.crmInx = itme.inx.ToString();
+                            goodsItem.crmInx = goodsItem.inx.ToString();
                             // A negative totalMoney is treated as a return throughout this method.
                             // Here each line's inx is copied to inx_old so the lines can be
                             // matched to the original sale.
                             if (ticketInfo.totalMoney < 0)
                             {
-                                itme.inx_old = itme.inx;
+                                goodsItem.inx_old = goodsItem.inx;
                             }
                         }
                     }
@@ -265,16 +265,16 @@ namespace OrderService.Order
                 // holds. The base info must supply a saler and a cashier or the order is refused.
                 if (CommonUtils.CheckVersionBig("1.22") && (ticketInfo.ddly == 7 || ticketInfo.ddly == 5))
                 {
-                    bool bln1;
+                    bool gotBaseInfo;
                     if (!string.IsNullOrEmpty(strProjectCode) && strProjectCode.Equals(ProjectCode.SELMELIA.ToString()))
                     {
-                        bln1 = OrderSave.GetBaseInfo(ticketInfo.storeId, "", out tmpBaseInfo, out msgInfo, ticketInfo.storeCode);
+                        gotBaseInfo = OrderSave.GetBaseInfo(ticketInfo.storeId, "", out tmpBaseInfo, out msgInfo, ticketInfo.storeCode);
                     }
                     else
                     {
-                        bln1 = OrderSave.GetBaseInfo(ticketInfo.storeId, "", out tmpBaseInfo, out msgInfo);
+                        gotBaseInfo = OrderSave.GetBaseInfo(ticketInfo.storeId, "", out tmpBaseInfo, out msgInfo);
                     }
-                    if (!bln1)
+                    if (!gotBaseInfo)
                     { return false; }
                     if (tmpBaseInfo == null)
                     {
@@ -293,7 +293,7 @@ namespace OrderService.Order
                     }
                     // The cashier from base info always overwrites personID here, even one set
                     // earlier for LANVEZO.
-                    ticketInfo.personID = tmpBaseInfo.casherId.ToString();
+                    ticketInfo.personID = tmpBaseInfo.casherId;
                     // The base info's VAL1 serves as the cashier number only when none was sent.
                     // For a return it also becomes cashierNoOld.
                     if (string.IsNullOrEmpty(ticketInfo.cashierNo))
@@ -348,10 +348,10 @@ namespace OrderService.Order
                     //校验原线上订单单据号
                     if (!string.IsNullOrEmpty(ticketInfo.oldOrderNo))
                     {
-                        DateTime timeSaleTime1;
-                        string cashierNo1;
-                        int flowNo1;
-                        if (!OrderSave.CheckOrderOnline(ticketInfo.oldOrderNo, ticketInfo.storeId, out timeSaleTime1, out cashierNo1, out flowNo1))
+                        DateTime oldSaleTime;
+                        string oldCashierNo;
+                        int oldFlowNo;
+                        if (!OrderSave.CheckOrderOnline(ticketInfo.oldOrderNo, ticketInfo.storeId, out oldSaleTime, out oldCashierNo, out oldFlowNo))
                         {
                             msgInfo = ErrorMsg.E2001("未查询到原订单信息，请检查！");
 
@@ -363,15 +363,15 @@ namespace OrderService.Order
                         // order is refused.
                         if (ticketInfo.flowNoOld <= 0)
                         {
-                            ticketInfo.flowNoOld = flowNo1;
+                            ticketInfo.flowNoOld = oldFlowNo;
                         }
 
                         if (string.IsNullOrEmpty(ticketInfo.cashierNoOld))
                         {
-                            ticketInfo.cashierNoOld = cashierNo1;
+                            ticketInfo.cashierNoOld = oldCashierNo;
                         }
 
-                        if (ticketInfo.flowNoOld != flowNo1 || ticketInfo.cashierNoOld != cashierNo1)
+                        if (ticketInfo.flowNoOld != oldFlowNo || ticketInfo.cashierNoOld != oldCashierNo)
                         {
                             msgInfo = ErrorMsg.E2001("原订单信息与传入参数不符，请检查！");
 
@@ -739,7 +739,7 @@ namespace OrderService.Order
                     // checkDeptid comes from VAL2. A non-numeric VAL2 gives 0, which turns on the
                     // per-goods department check below.
                     int.TryParse(tmpBaseInfo.VAL2, out ticketInfo.checkDeptid);
-                    ticketInfo.personID = tmpBaseInfo.casherId.ToString();
+                    ticketInfo.personID = tmpBaseInfo.casherId;
                     if (ticketInfo.salerInfoList == null)
                     {
                         ticketInfo.salerInfoList = new List<R_PosOrderSalerItemInfo>();
@@ -807,20 +807,20 @@ namespace OrderService.Order
                         //小票号在销售表中是bigint类型，当小票号大于2147483647时候，原sktno自动获取方法无法满足，需要统一使用H_ORDER_SEQ.NextVal
                         if (!string.IsNullOrEmpty(strProjectCode) && strProjectCode.Equals(ProjectCode.VELVIDOR.ToString()))
                         {
-                            orderno = OrderSave.GetNextval(ticketInfo.storeId_virtual);
+                            nextSeqValue = OrderSave.GetNextval(ticketInfo.storeId_virtual);
                         }
                         else
                         {
-                            orderno = OrderSave.GetNextval(ticketInfo.storeId);
+                            nextSeqValue = OrderSave.GetNextval(ticketInfo.storeId);
                         }
 
-                        if (!string.IsNullOrEmpty(orderno))
+                        if (!string.IsNullOrEmpty(nextSeqValue))
                         {
                             // For 105 the sequence value is parsed into a long, so numbers above
                             // int.MaxValue fit, as the comment above notes. Any other version
                             // parses it into an int, and a value too large for int leaves
                             // intflowNo at 0.
-                            long.TryParse(orderno, out ticketInfo.flowNo);
+                            long.TryParse(nextSeqValue, out ticketInfo.flowNo);
                         }
                         else  //没有h_order_seq的门店
                         {
@@ -846,16 +846,16 @@ namespace OrderService.Order
                     {
                         if (!string.IsNullOrEmpty(strProjectCode) && strProjectCode.Equals(ProjectCode.SOLVEVAN.ToString()))
                         {
-                            orderno = OrderSave.GetNextval(ticketInfo.storeId_virtual);
+                            nextSeqValue = OrderSave.GetNextval(ticketInfo.storeId_virtual);
                         }
                         else
                         {
-                            orderno = OrderSave.GetNextval(ticketInfo.storeId);
+                            nextSeqValue = OrderSave.GetNextval(ticketInfo.storeId);
                         }
 
-                        if (!string.IsNullOrEmpty(orderno))
+                        if (!string.IsNullOrEmpty(nextSeqValue))
                         {
-                            int.TryParse(orderno, out intflowNo);
+                            int.TryParse(nextSeqValue, out intflowNo);
                         }
                         else
                         {
@@ -1036,9 +1036,9 @@ namespace OrderService.Order
                     {
                         DateTime boundTime = Convert.ToDateTime("2023/03/30");
 
-                        int res12 = DateTime.Compare(ticketInfo.jzrq, boundTime);
+                        int jzrqCompare = DateTime.Compare(ticketInfo.jzrq, boundTime);
 
-                        if (res12 < 0)
+                        if (jzrqCompare < 0)
                         {
                             msgInfo = ErrorMsg.E2001("请传入正确的记账日期!");
                             return false;
@@ -1118,8 +1118,7 @@ namespace OrderService.Order
                             else
                             {
                                 ConsumUploadGoodsToCrmOutputParam retClient = new ConsumUploadGoodsToCrmOutputParam();
-                                var s = OrderCRM.UpGoodsToCRM_FromThirdParty(ticketInfo, out retClient, out msgInfo);
-                                if (!s)
+                                if (!OrderCRM.UpGoodsToCRM_FromThirdParty(ticketInfo, out retClient, out msgInfo))
                                 {
                                     return false;
                                 }
@@ -1131,9 +1130,9 @@ namespace OrderService.Order
                         {
                             LogHelper.Info("SavePosOrderAndCRM", "", "开始前置机中转:PrepareTransaction_FromThirdParty:prepare");
                             JsCrmReturnParamfromJmPrepareCheckOut retClientPrepare = new JsCrmReturnParamfromJmPrepareCheckOut();
-                            var ss = OrderCRM.PrepareTransaction_FromThirdParty(ticketInfo, serverBillId, 0, 0,
+                            var prepared = OrderCRM.PrepareTransaction_FromThirdParty(ticketInfo, serverBillId, 0, 0,
                                 out retClientPrepare, out errInfo);
-                            if (!ss)
+                            if (!prepared)
                             {
                                 LogHelper.Info("SavePosOrderAndCRM", "PrepareTransaction_FromThirdParty失败",
                                     "前置机失败");
