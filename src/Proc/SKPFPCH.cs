@@ -88,7 +88,7 @@ namespace OrderService.Proc
                 #region 查询销售标记
 
                 int dzfpdjbj = 0;
-                int zddh = 0;
+                int xsje = 0;
                 sbSql.Length = 0;
                 sbSql.Append("select DZFPDJ_BJ,XSJE from ");
                 // Cross-day sales live in the SKTX* tables and same-day sales in the XS* tables.
@@ -109,10 +109,10 @@ namespace OrderService.Proc
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     dzfpdjbj = DbUtils.GetInt(dt.Rows[0]["DZFPDJ_BJ"]);
-                    // zddh keeps the sale's XSJE as read. It is stored later as JYJE in FPJL_XDTH,
+                    // xsje keeps the sale's XSJE as read. It is stored later as JYJE in FPJL_XDTH,
                     // while totalMoney is overwritten with the invoiced amount further down.
-                    zddh = DbUtils.GetMoney(dt.Rows[0]["XSJE"]);
-                    tickPosOrderInfo.totalMoney = zddh;
+                    xsje = DbUtils.GetMoney(dt.Rows[0]["XSJE"]);
+                    tickPosOrderInfo.totalMoney = xsje;
                 }
                 else
                 {
@@ -283,18 +283,18 @@ namespace OrderService.Proc
                     }
                 }
 
-                int goodAmout = 0;
+                int goodsAmount = 0;
                 for (int j = 0; j < tickPosOrderInfo.goodsList.Count; j++)
                 {
                     R_PosGoodsItemInfo goods = tickPosOrderInfo.goodsList[j];
-                    goodAmout += goods.amount;
+                    goodsAmount += goods.amount;
                 }
 
                 // 不开发票的金额，有可能是溢余，有可能是优惠
-                if (kpAmount > goodAmout)
+                if (kpAmount > goodsAmount)
                 {
-                    tempAmount = tempAmount + (kpAmount - goodAmout);
-                    kpAmount = goodAmout;
+                    tempAmount = tempAmount + (kpAmount - goodsAmount);
+                    kpAmount = goodsAmount;
                 }
 
                 int i_kjje = kpAmount;
@@ -303,8 +303,8 @@ namespace OrderService.Proc
 
                 double factorKpAmount = 0.0;
                 // Share of the goods value that is invoiced, for example 9000 / 10000 = 0.9. If
-                // goodAmout is 0, this double division gives NaN or infinity instead of throwing.
-                factorKpAmount = (double)i_kjje / (double)goodAmout;
+                // goodsAmount is 0, this double division gives NaN or infinity instead of throwing.
+                factorKpAmount = (double)i_kjje / (double)goodsAmount;
                 int tempkpAmount = 0;
 
                 
@@ -365,8 +365,8 @@ namespace OrderService.Proc
                 string fdlxdh = "";
                 string fddz = "";
                 string sh = "";
-                string bzy = "";
-                string bzz = "";
+                string chURL = "";
+                string identity = "";
                 int bj_nbg = 0;
                 int bj_qdfp = 0;
                 string qdURL = "";
@@ -432,7 +432,7 @@ namespace OrderService.Proc
                         HSJE = CommonUtils.MoneyToDouble(tickPosOrderInfo.totalMoney),
                         SKTNO = ticketInfo.cashierNoOld,
                         JLBH = (int)ticketInfo.flowNoOld,
-                        JYJE = CommonUtils.MoneyToDouble(zddh)
+                        JYJE = CommonUtils.MoneyToDouble(xsje)
                     };
 
                     result = DbHelper.InsertOrUpdateSql(posDB, sbSql.ToString(), prms, 0);
@@ -469,9 +469,9 @@ namespace OrderService.Proc
                         sh = DbUtils.GetString(dt2.Rows[0]["SH_NG"]);
                     }
 
-                    bzy = DbUtils.GetString(dt2.Rows[0]["HTTP_CH"]);
+                    chURL = DbUtils.GetString(dt2.Rows[0]["HTTP_CH"]);
                     qdURL = DbUtils.GetString(dt2.Rows[0]["HTTP_DZFP_QD"]);
-                    bzz = DbUtils.GetString(dt2.Rows[0]["SFRZ_NN"]);
+                    identity = DbUtils.GetString(dt2.Rows[0]["SFRZ_NN"]);
                 }
                 else
                 {
@@ -571,7 +571,6 @@ namespace OrderService.Proc
                 {
                     if (!ticketInfo.goodsList[i].end)//部分商品退货的商品在上面的逻辑已经处理
                     {
-                        tempkpAmount = 0;
                         R_PosGoodsItemInfo goods = ticketInfo.goodsList[i];
                         // Other returned items are prorated with the original sale's invoiced
                         // factor. Their amounts therefore match what the sale invoice charged per
@@ -580,7 +579,6 @@ namespace OrderService.Proc
                         goods.se = CommonUtils.RoundMoney((goods.je * goods.xxsl) / (1 + goods.xxsl));
                         double hsdj = Math.Round(ticketInfo.goodsList[i].je / ticketInfo.goodsList[i].count, 8);
                         goods.thPrice = hsdj;
-                        goods.xxsl = ticketInfo.goodsList[i].xxsl;
                         //开票的不含税金额
                         goods.taxfreeamt = CommonUtils.MoneyToDouble(goods.je - goods.se);
 
@@ -665,7 +663,7 @@ namespace OrderService.Proc
 
                 // Totals use absolute values, so they do not depend on the sign convention above.
                 // They are negated once when passed to either service call.
-                for (int i = 0; i < System.Linq.Enumerable.Count<SKPDZFP.BillingDetail>(goodsList); i++)
+                for (int i = 0; i < goodsList.Length; i++)
                 {
                     LogHelper.Info("开票2：", "退货商品的goods.taxfreeamt = " + goodsList[i].taxfreeamt + "    goods.tax == " + goodsList[i].tax + "    goods.taxamt == " + goodsList[i].taxamt, ticketInfo.orderNo);
                     invojeHsAll += Math.Abs(CommonUtils.StringToMoney(goodsList[i].taxamt));
@@ -681,37 +679,37 @@ namespace OrderService.Proc
                 try
                 {
                     SKPDZFP.WebService1SoapClient proxy = null;
-                    int colseresult;
+                    int cancelResult;
                 
                     // Request serial: the old cashier number left-padded to 6 with 'A', then the
                     // old flow number left-padded to 10 with '0'. Example: cashier "12", flow 345
                     // gives "AAAA120000000345". Longer values are not cut.
-                    string fpqqlsh_front = ticketInfo.flowNoOld.ToString().PadLeft(10, '0');
-                    string fpqqlsh_behind = ticketInfo.cashierNoOld.PadLeft(6, 'A');
+                    string fpqqlsh_flow = ticketInfo.flowNoOld.ToString().PadLeft(10, '0');
+                    string fpqqlsh_cashier = ticketInfo.cashierNoOld.PadLeft(6, 'A');
 
-                    string fpqqlsh_temp = fpqqlsh_behind + fpqqlsh_front;
+                    string fpqqlsh_temp = fpqqlsh_cashier + fpqqlsh_flow;
                     // The endpoint is chosen per invoice kind: HTTP_CH for the older service,
                     // HTTP_DZFP_QD for the all-electronic one. Only the all-electronic call also
                     // sends the original FPQQLSH and BJ_NBG.
                     if (bj_qdfp == 0)
                     {
   
-                        proxy = new SKPDZFP.WebService1SoapClient("WebService1Soap", bzy);
-                        LogHelper.Info("dzfpCanclePay调用发票接口URL：", bzy, ticketInfo.orderNo);
+                        proxy = new SKPDZFP.WebService1SoapClient("WebService1Soap", chURL);
+                        LogHelper.Info("dzfpCanclePay调用发票接口URL：", chURL, ticketInfo.orderNo);
                         
-                        colseresult = proxy.CancelPay(CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), bzy, bzz, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
+                        cancelResult = proxy.CancelPay(CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), chURL, identity, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
                     }
                     else
                     {
                         proxy = new SKPDZFP.WebService1SoapClient("WebService1Soap", qdURL);
                         LogHelper.Info("dzfpCanclePay调用全电发票接口URL：", qdURL, ticketInfo.orderNo);
 
-                        colseresult = proxy.CancelPay_SKP(fpqqlsh, bj_nbg, CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), bzy, bzz, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
-                        LogHelper.Info("dzfpCanclePay调用全电发票接口返回：", colseresult.ToString(), ticketInfo.orderNo);
+                        cancelResult = proxy.CancelPay_SKP(fpqqlsh, bj_nbg, CommonUtils.MoneyToDouble(invojeHsAll*-1), CommonUtils.MoneyToDouble(invojeBhsAll*-1), CommonUtils.MoneyToDouble(invojeSeAll*-1), chURL, identity, buyername, tel, fpqqlsh_temp, jyrq, kprmc, fdlxdh, fddz, sh, tt, sdzssbm, sspjdm, goodsList, ref hm, ref fpopinfo);
+                        LogHelper.Info("dzfpCanclePay调用全电发票接口返回：", cancelResult.ToString(), ticketInfo.orderNo);
                     }
 
                     // The service answers 0 when it accepted the reversal.
-                    return colseresult == 0;
+                    return cancelResult == 0;
                 }
                 catch (Exception ex)
                 {
