@@ -78,17 +78,17 @@ namespace OrderService.Order
                 LogHelper.Info("积分上传TRT接口！");
                 // An empty or failed query returns false; a pass that processed records returns
                 // true no matter how each record turned out.
-                List<P_Innner_Request> reqObj = OrderProc_TRTZT.QueryPos_DDHL_TRT(out tempMsg);
-                if (reqObj == null || reqObj.Count <= 0)
+                List<P_Innner_Request> requests = OrderProc_TRTZT.QueryPos_DDHL_TRT(out tempMsg);
+                if (requests == null || requests.Count <= 0)
                 {
                     return false;
                 }
-                foreach (var org in reqObj)
+                foreach (var request in requests)
                 {
                     // Entries without Data are skipped without a status update, so they stay
                     // queued.
-                    if (org == null || org.Data == null) { continue; }
-                    DoPostOrdertoTRT(org, out tempMsg);
+                    if (request == null || request.Data == null) { continue; }
+                    DoPostOrdertoTRT(request, out tempMsg);
                 }
             }
             catch (Exception ex)
@@ -101,7 +101,7 @@ namespace OrderService.Order
         public static List<P_Innner_Request> QueryPos_DDHL_TRT(out MsgInfo msgInfo)
         {
             msgInfo = null;
-            List<P_Innner_Request> reqObj = null;
+            List<P_Innner_Request> requests = null;
             StringBuilder strSql = new StringBuilder();
             object objWhere = new object();
             try
@@ -117,17 +117,17 @@ namespace OrderService.Order
                 DataTable dtObj = DbHelper.SelectAll(strSql.ToString(), objWhere);
                 if (dtObj != null && dtObj.Rows.Count > 0)
                 {
-                    reqObj = new List<P_Innner_Request>();
+                    requests = new List<P_Innner_Request>();
                     for (int i = 0; i < dtObj.Rows.Count; i++)
                     {
                         // A row whose decompressed text is empty is skipped. A row whose payload
                         // cannot be decoded is logged and skipped, so the rows after it are read.
                         try
                         {
-                            string reqDic = Decompress(DbUtils.GetString(dtObj.Rows[i]["REQSTR"]));
-                            if (string.IsNullOrEmpty(reqDic)) { continue; }
-                            P_Innner_Request odSlout = JsonHelper.FromJson<P_Innner_Request>(reqDic);
-                            reqObj.Add(odSlout);
+                            string reqJson = Decompress(DbUtils.GetString(dtObj.Rows[i]["REQSTR"]));
+                            if (string.IsNullOrEmpty(reqJson)) { continue; }
+                            P_Innner_Request request = JsonHelper.FromJson<P_Innner_Request>(reqJson);
+                            requests.Add(request);
                         }
                         catch (Exception ex)
                         {
@@ -141,9 +141,9 @@ namespace OrderService.Order
                 msgInfo = ErrorMsg.E1002("积分上传TRT表查询失败", "", ex);
                 LogHelper.Error("积分上传TRT表查询失败！", ex);
                 // On failure the caller receives a partial list or null together with msgInfo.
-                return reqObj;
+                return requests;
             }
-            return reqObj;
+            return requests;
         }
 
         

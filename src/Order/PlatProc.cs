@@ -23,11 +23,11 @@ namespace OrderService.Order
         /// <returns>平台顾客信息参数</returns>
         public static List<PlatformOrderData.P_SaveGKXXitem> GetSaveGKXXParam(string fdbh, List<DELIVERYITEM> deliveryList, out string msg)
         {
-            List<PlatformOrderData.P_SaveGKXXitem> transtmInfos = null;
+            List<PlatformOrderData.P_SaveGKXXitem> gkxxItems = null;
             msg = "";
             try
             {
-                transtmInfos = new List<PlatformOrderData.P_SaveGKXXitem>();
+                gkxxItems = new List<PlatformOrderData.P_SaveGKXXitem>();
                 // A null deliveryList throws and is caught, which returns an empty list with msg
                 // set; callers should check msg as well as the list.
                 foreach (DELIVERYITEM tempDlvyItem in deliveryList)
@@ -38,7 +38,7 @@ namespace OrderService.Order
                         SHQY = tempDlvyItem.shqyId, FDBH = fdbh
                     };
                     // Duplicate addresses produce duplicate entries; no merging happens here.
-                    transtmInfos.Add(gk);
+                    gkxxItems.Add(gk);
                 }
             }
             catch (Exception ex)
@@ -46,7 +46,7 @@ namespace OrderService.Order
                 msg = ex.Message;
                 LogHelper.Error("GetSaveGKXXParam异常！", ex);
             }
-            return transtmInfos;
+            return gkxxItems;
         }
     }
 }
